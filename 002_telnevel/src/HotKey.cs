@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+
+namespace telnevel
+{
+    class HotKey
+    {
+        /// <summary>
+        /// Values match the Win32 hotkey modifier flags RegisterHotKey expects. Combine them with
+        /// |.
+        /// </summary>
+        [Flags()]
+        public enum KeyModifiers
+        {
+            None = 0,
+            Alt = 1,
+            Ctrl = 2,
+            Shift = 4,
+            WindowsKey = 8
+        }
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern bool RegisterHotKey(IntPtr hWnd, int id, KeyModifiers fsModifiers, Keys vk);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+    }
+}
