@@ -11,6 +11,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using QRCoder;
 
 namespace telnevel
 {
@@ -870,7 +871,7 @@ namespace telnevel
             Image qr_code = new Bitmap(200, 200);
             // The QR code encodes the page URL, not the image or file, at error correction level
             // M.
-            using (var qr_img = qrcode_generator.CreateQrCode(App.get_html_url(), QRCodeGenerator.ECCLevel.M, false).GetGraphic(6, System.Drawing.Color.Black, System.Drawing.Color.White))
+            using (var qr_img = new QRCode(qrcode_generator.CreateQrCode(App.get_html_url(), QRCodeGenerator.ECCLevel.M, false)).GetGraphic(6, System.Drawing.Color.Black, System.Drawing.Color.White, true))
             {
                 using (Graphics g = Graphics.FromImage(qr_code))
                 {

@@ -365,7 +365,7 @@ namespace telnevel
             }
             else
             {
-                posted = TryPost(Endpoint, data, out reachedServer);
+                posted = TryPost(IniFile.ReadStringValue("Data", "TelemetryEndpoint", Endpoint), data, out reachedServer);
                 // Falls back only when no HTTP response arrived at all and the OS is XP. After one
                 // success there, later batches use XpEndpoint for the rest of the process.
                 if (!posted && !reachedServer && IsWindowsXp())

@@ -1,0 +1,44 @@
+using System;
+using System.Drawing;
+
+namespace telnevel
+{
+    /// <summary>
+    /// The capture region. It paints the captured pixels of its bounds, so the region shows bright
+    /// inside the veil and GetLastImage renders the capture under the notes. It lives on a page of
+    /// its own behind every note page, so notes cover it even after it is brought to front.
+    /// </summary>
+    public class NoteSelection : NoteObject
+    {
+        public event EventHandler SizeChanged;
+
+        public NoteSelection()
+        {
+            m_EnableRotation = false;
+            PageIndex = int.MaxValue;
+        }
+
+        public bool IsEmpty
+        {
+            get { return Bounds.Size.IsEmpty; }
+        }
+
+        public override Rectangle Bounds
+        {
+            get { return base.Bounds; }
+            set
+            {
+                Size oldSize = base.Bounds.Size;
+                base.Bounds = value;
+                if (oldSize != value.Size && SizeChanged != null) SizeChanged(this, EventArgs.Empty);
+            }
+        }
+
+        public override void Paint(Graphics g)
+        {
+            m_NeedRefresh = false;
+            if (IsEmpty || App.AllScreenBitmap == null) return;
+            g.DrawImage(App.AllScreenBitmap, Bounds, Bounds, GraphicsUnit.Pixel);
+        }
+    }
+}
