@@ -145,8 +145,11 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
             count = pos.value_end - pos.value_start;
         }
     }
-    if (count > (size_t)size - 1)
+    if (count > (size_t)size - 1) {
         count = (size_t)size - 1;
+        while (count > 0 && ((unsigned char)value[count] & 0xC0) == 0x80)
+            count--; /* do not split a UTF-8 character */
+    }
     memcpy(buffer, value, count);
     buffer[count] = '\0';
     free(text);
