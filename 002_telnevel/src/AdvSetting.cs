@@ -33,7 +33,11 @@ namespace telnevel
 
             int margin = 12;
             Size client = new Size(600, 420);
-            Size button_size = new Size(75, 23);
+            // Both buttons get the designer's 75 x 23, or more when a translation needs it.
+            Font font = SystemFonts.MessageBoxFont ?? SystemFonts.DefaultFont;
+            int text_width = Math.Max(TextRenderer.MeasureText(Lang.t("BtnSubmit"), font).Width,
+                TextRenderer.MeasureText(Lang.t("BtnCancel"), font).Width);
+            Size button_size = new Size(Math.Max(75, text_width + 16), Math.Max(23, font.Height + 10));
 
             btnSubmit.Text = Lang.t("BtnSubmit");
             btnSubmit.Size = button_size;
@@ -80,7 +84,7 @@ namespace telnevel
             // appear above it.
             TopMost = true;
             Text = Lang.t("AdvanceSetting");
-            Font = SystemFonts.MessageBoxFont;
+            Font = font;
             ResumeLayout(false);
 
             tbContent.Text = read_settings_file();

@@ -57,6 +57,7 @@ namespace telnevel
             AllScreenBitmap = bitmap;
             AllScreenBound = bound;
             NoteWindow.Refresh();
+            NoteManager.ActivityNote.Refresh();
         }
 
         public static void UpdateClientLocation(Point location)
@@ -245,8 +246,8 @@ namespace telnevel
         #endregion
 
         #region Toolbar icons
-        private static readonly PrivateFontCollection m_Fonts = LoadFonts();
-        public static readonly FontFamily FontAwesome = m_Fonts.Families[0];
+        private static readonly PrivateFontCollection m_Fonts = new PrivateFontCollection();
+        public static readonly FontFamily FontAwesome = LoadFontAwesome();
         public static readonly StringFormat IconStringFormat = new StringFormat
         {
             Alignment = StringAlignment.Center,
@@ -255,15 +256,17 @@ namespace telnevel
 
         /// <summary>
         /// The font's memory stays allocated for the life of the process, as the collection needs.
+        /// Mono draws a private font's glyphs as boxes, so an installed family of the same name is
+        /// preferred where there is one.
         /// </summary>
-        private static PrivateFontCollection LoadFonts()
+        private static FontFamily LoadFontAwesome()
         {
             byte[] font = Properties.Resources.fontawesome;
             IntPtr memory = Marshal.AllocCoTaskMem(font.Length);
             Marshal.Copy(font, 0, memory, font.Length);
-            var fonts = new PrivateFontCollection();
-            fonts.AddMemoryFont(memory, font.Length);
-            return fonts;
+            m_Fonts.AddMemoryFont(memory, font.Length);
+            FontFamily loaded = m_Fonts.Families[0];
+            return FontFamily.Families.FirstOrDefault(f => f.Name == loaded.Name) ?? loaded;
         }
         #endregion
 
