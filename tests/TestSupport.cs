@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The programs keep their state in statics and share one X display, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace telnevel.Tests
+{
+    static class TestSupport
+    {
+        /// <summary>
+        /// A new empty folder under the temp folder.
+        /// </summary>
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "telnevel-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// A conf.ini with the given lines in a new folder, telemetry off unless the lines say
+        /// otherwise; returns its path.
+        /// </summary>
+        public static string NewSettings(params string[] lines)
+        {
+            string path = Path.Combine(NewFolder(), "conf.ini");
+            File.WriteAllText(path, string.Join("\n", lines) + "\n[Switch]\nTelemetryEnabled=False\n");
+            return path;
+        }
+
+        /// <summary>
+        /// Waits up to the timeout for the condition, pumping window messages meanwhile.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end) return false;
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
+    }
+}
