@@ -31,6 +31,24 @@ namespace telnevel.Tests
         }
 
         /// <summary>
+        /// A plain window of one colour on the screen, so a capture has something to show.
+        /// </summary>
+        public static System.Windows.Forms.Form ShowBackdrop(System.Drawing.Color color, System.Drawing.Rectangle bounds)
+        {
+            var form = new System.Windows.Forms.Form
+            {
+                FormBorderStyle = System.Windows.Forms.FormBorderStyle.None,
+                StartPosition = System.Windows.Forms.FormStartPosition.Manual,
+                BackColor = color,
+                Bounds = bounds,
+                ShowInTaskbar = false
+            };
+            form.Show();
+            WaitFor(() => false, 300);
+            return form;
+        }
+
+        /// <summary>
         /// Waits up to the timeout for the condition, pumping window messages meanwhile.
         /// </summary>
         public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 10000)
