@@ -166,14 +166,16 @@ namespace telnevel
             Cursor cursor;
             if (!m_BrushCursors.TryGetValue(diameter, out cursor))
             {
-                int side = Math.Max(diameter + 2, 3);
+                // Mono's cursors need a side that is a whole number of bytes of mask bits.
+                int side = (diameter + 2 + 7) / 8 * 8;
+                int offset = (side - diameter - 2) / 2;
                 using (var bitmap = new Bitmap(side, side, PixelFormat.Format32bppArgb))
                 {
                     using (Graphics g = Graphics.FromImage(bitmap))
                     {
                         g.SmoothingMode = SmoothingMode.AntiAlias;
-                        g.DrawEllipse(Pens.Black, 0, 0, side - 1, side - 1);
-                        g.DrawEllipse(Pens.White, 1, 1, side - 3, side - 3);
+                        g.DrawEllipse(Pens.Black, offset, offset, diameter + 1, diameter + 1);
+                        g.DrawEllipse(Pens.White, offset + 1, offset + 1, diameter - 1, diameter - 1);
                     }
                     cursor = CursorFromBitmap(bitmap);
                 }

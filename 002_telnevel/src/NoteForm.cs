@@ -333,9 +333,16 @@ namespace telnevel
                 g.TranslateTransform(-NoteManager.Selection.X, -NoteManager.Selection.Y);
                 NoteManager.Paint(g);
             }
-            // Stamped as ASCII EXIF properties through NewStringProperty.
-            bmp.SetPropertyItem(NewStringProperty((int)ExifIds.DateTimeOriginal, DateTime.Now.ToString("yyyy:MM:dd hh:mm:ss")));
-            bmp.SetPropertyItem(NewStringProperty((int)ExifIds.Software, "www.telnevel.example"));
+            // Stamped as ASCII EXIF properties through NewStringProperty. Mono's libgdiplus stamps
+            // none on a bitmap made in memory, and the image goes out without them there.
+            try
+            {
+                bmp.SetPropertyItem(NewStringProperty((int)ExifIds.DateTimeOriginal, DateTime.Now.ToString("yyyy:MM:dd hh:mm:ss")));
+                bmp.SetPropertyItem(NewStringProperty((int)ExifIds.Software, "www.telnevel.example"));
+            }
+            catch (NotSupportedException)
+            {
+            }
             return bmp;
         }
 
