@@ -22,6 +22,11 @@ namespace telnevel.Tests
         public static Overlay Start(params string[] settings)
         {
             IniFile.path = TestSupport.NewSettings(settings);
+            // The program makes one overlay a run; earlier test overlays leave their handlers on
+            // these static events and may leave a transaction open.
+            typeof(NoteManager).GetField("ActivityNoteChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(shot::telnevel.NoteSelection).GetField("SizeChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(NoteManager.Selection, null);
+            NoteHistory.EndTransation();
             while (NoteHistory.CanUndo) NoteHistory.Undo();
             NoteManager.ActivityNote = NoteManager.Selection;
             NoteManager.Selection.Bounds = Rectangle.Empty;
@@ -38,6 +43,41 @@ namespace telnevel.Tests
         {
             return (T)typeof(shot::telnevel.NoteForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
         }
+
+        /// <summary>
+        /// Clicks a toolbar button by its field name, such as "btnRectangle".
+        /// </summary>
+        public void Tool(string button)
+        {
+            var tools = Part<shot::telnevel.NoteDrawTypeControl>("ToolType");
+            var item = (ToolStripItem)typeof(shot::telnevel.NoteDrawTypeControl).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tools);
+            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(item.Owner, new object[] { new ToolStripItemClickedEventArgs(item) });
+        }
+
+        /// <summary>
+        /// A command key as the form's key handling gets it before any control.
+        /// </summary>
+        public bool Command(Keys keyData)
+        {
+            Message msg = Message.Create(Handle, 0x100, new System.IntPtr((int)(keyData & Keys.KeyCode)), System.IntPtr.Zero);
+            return ProcessCmdKey(ref msg, keyData);
+        }
+
+        /// <summary>
+        /// Closes before it goes, so the share server stops as at the program's own exit.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && !m_Closing && Visible)
+            {
+                m_Closing = true;
+                Close();
+            }
+            base.Dispose(disposing);
+        }
+
+        bool m_Closing;
 
         MouseEventArgs At(Point p, int clicks = 1, MouseButtons button = MouseButtons.Left)
         {
@@ -79,7 +119,8 @@ namespace telnevel.Tests
         /// </summary>
         public Bitmap Screen()
         {
-            Application.DoEvents();
+            Refresh();
+            TestSupport.WaitFor(() => false, 300);
             var bitmap = new Bitmap(ClientSize.Width, ClientSize.Height);
             using (Graphics g = Graphics.FromImage(bitmap))
             {
