@@ -37,6 +37,7 @@ namespace telnevel
             { "MenuCopyAs", new string[] { "Copy as ", "复制为 " } },
             { "MenuTimer", new string[] { "Delayed capture", "延时截图" } },
             { "MenuSecondsUnit", new string[] { " sec", "秒" } },
+            { "MenuLongImage", new string[] { "Scrolling capture", "长截图" } },
             { "MenuShortcut", new string[] { "Keyboard shortcuts", "快捷键说明" } },
             { "MenuShowDonate", new string[] { "Supporters", "赞助者名单" } },
             { "MenuFeedback", new string[] { "Feedback", "意见反馈" } },

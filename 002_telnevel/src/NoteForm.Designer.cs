@@ -58,6 +58,7 @@ namespace telnevel
             this.savetobasd64ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.timerShortToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.timerContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.longImageToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.s1ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.s3ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.s5ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -229,6 +230,7 @@ namespace telnevel
             this.fileToMobileToolStripMenuItem,
             this.savetobasd64ToolStripMenuItem,
             this.timerShortToolStripMenuItem,
+            this.longImageToolStripMenuItem,
             this.toolStripSeparator5,
             this.shortcutToolStripMenuItem,
             this.updateToolStripMenuItem,
@@ -271,6 +273,13 @@ namespace telnevel
             this.timerShortToolStripMenuItem.Name = "timerShortToolStripMenuItem";
             this.timerShortToolStripMenuItem.Size = new System.Drawing.Size(172, 22);
             this.timerShortToolStripMenuItem.Text = Lang.t("MenuTimer");
+            // 
+            // longImageToolStripMenuItem
+            // 
+            this.longImageToolStripMenuItem.Name = "longImageToolStripMenuItem";
+            this.longImageToolStripMenuItem.Size = new System.Drawing.Size(172, 22);
+            this.longImageToolStripMenuItem.Text = Lang.t("MenuLongImage");
+            this.longImageToolStripMenuItem.Click += new System.EventHandler(this.longImageToolStripMenuItem_Click);
             // 
             // timerContextMenuStrip
             // 
@@ -580,6 +589,7 @@ namespace telnevel
         private ToolStripMenuItem copyToolStripMenuItem;
         private ToolStripMenuItem saveToolStripMenuItem;
         private ToolStripMenuItem timerShortToolStripMenuItem;
+        private ToolStripMenuItem longImageToolStripMenuItem;
         private ToolStripMenuItem exitToolStripMenuItem;
         private ToolStripMenuItem copyColorToolStripMenuItem;
         private ContextMenuStrip colorContextMenuStrip;
