@@ -333,9 +333,16 @@ namespace telnevel
                 g.TranslateTransform(-NoteManager.Selection.X, -NoteManager.Selection.Y);
                 NoteManager.Paint(g);
             }
-            // Stamped as ASCII EXIF properties through NewStringProperty.
-            bmp.SetPropertyItem(NewStringProperty((int)ExifIds.DateTimeOriginal, DateTime.Now.ToString("yyyy:MM:dd hh:mm:ss")));
-            bmp.SetPropertyItem(NewStringProperty((int)ExifIds.Software, "www.telnevel.example"));
+            // Stamped as ASCII EXIF properties through NewStringProperty. libgdiplus (Mono) keeps
+            // no properties on a bitmap made in memory and refuses them; the image goes unstamped.
+            try
+            {
+                bmp.SetPropertyItem(NewStringProperty((int)ExifIds.DateTimeOriginal, DateTime.Now.ToString("yyyy:MM:dd hh:mm:ss")));
+                bmp.SetPropertyItem(NewStringProperty((int)ExifIds.Software, "www.telnevel.example"));
+            }
+            catch (NotSupportedException)
+            {
+            }
             return bmp;
         }
 
