@@ -2564,7 +2564,12 @@ namespace telnevel
             }
             Bitmap longImage = LongImage.GetImage(NoteManager.Selection.Bounds);
             Save(longImage);
-            Show();
+            // A save ends the session (auto-save exits after its tip, the dialog at once); the
+            // overlay comes back only when nothing was saved.
+            if (!IsDisposed && !(AppSetting.AutoSaveEnable && longImage != null))
+            {
+                Show();
+            }
         }
 
         private void openToolStripMenuItem_Click(object sender, EventArgs e)
