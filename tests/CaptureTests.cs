@@ -81,7 +81,7 @@ namespace telnevel.Tests
         /// </summary>
         static string WaitForAutoSaveExit(Overlay overlay)
         {
-            Form tip = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "TipWindow");
+            Form tip = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "TipWindow");
             string text = tip == null ? null : (string)tip.GetType().GetField("text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tip);
             Assert.False(overlay.Visible);
             Assert.True(TestSupport.WaitFor(() => overlay.IsDisposed, 5000));

@@ -30,6 +30,8 @@ namespace telnevel.Tests
             while (NoteHistory.CanUndo) NoteHistory.Undo();
             NoteManager.ActivityNote = NoteManager.Selection;
             NoteManager.Selection.Bounds = Rectangle.Empty;
+            // Lets windows of earlier tests leave the screen before it is captured.
+            TestSupport.WaitFor(() => false, 200);
             var overlay = new Overlay();
             overlay.Show();
             Application.DoEvents();

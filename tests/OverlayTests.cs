@@ -2,7 +2,9 @@ extern alias shot;
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using Xunit;
 using App = shot::telnevel.App;
 using NoteHistory = shot::telnevel.NoteHistory;
@@ -95,15 +97,23 @@ namespace telnevel.Tests
         }
 
         [Fact]
-        public void S2_ClickSnapsToTheWindowUnderTheCursor()
+        public void S2_HoverAndClickSnapToTheWindowUnderTheCursor()
         {
-            using (var overlay = Overlay.Start())
+            using (var window = System.Diagnostics.Process.Start("xmessage", "-geometry 300x200+400+300 snap"))
             {
-                Point p = new Point(40, 40);
-                Rectangle expected = shot::telnevel.NoteWindow.GetFitRectangle(p);
-                Assert.Equal(Screen.FromPoint(overlay.PointToScreen(p)).Bounds, expected);
-                overlay.Click(p);
-                Assert.Equal(expected, Selection);
+                Thread.Sleep(1000);
+                using (var overlay = Overlay.Start())
+                {
+                    Rectangle expected = new Rectangle(overlay.PointToClient(new Point(400, 300)), new Size(300 + 2, 200 + 2));
+                    overlay.Hover(new Point(500, 400));
+                    Assert.Equal(expected, shot::telnevel.NoteWindow.GetFitRectangle(new Point(500, 400)));
+                    overlay.Click(new Point(500, 400));
+                    Assert.Equal(expected, Selection);
+                    overlay.Key(Keys.Escape);
+                    overlay.Click(new Point(100, 900));
+                    Assert.Equal(Screen.FromPoint(overlay.PointToScreen(new Point(100, 900))).Bounds, Selection);
+                }
+                window.Kill();
             }
         }
 
@@ -146,10 +156,17 @@ namespace telnevel.Tests
                 using (Bitmap image = (Bitmap)typeof(shot::telnevel.NoteForm).GetMethod("GetLastImage",
                     System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(overlay, null))
                 {
-                    // The block from x 120 to 129 holds one blue column out of ten.
-                    Color block = image.GetPixel(125 - 50, 150 - 50);
-                    Assert.Equal(Color.FromArgb(0, 0, 255 / 10).ToArgb(), Color.FromArgb(block.R, block.G, block.B).ToArgb() & ~0x030303 | (Color.FromArgb(0, 0, 255 / 10).ToArgb() & 0x030303));
+                    // The block from (120,150) to (130,160) crosses the backdrop's right edge.
+                    int r = 0, g = 0, b = 0;
+                    for (int y = 150; y < 160; y++)
+                        for (int x = 120; x < 130; x++)
+                        {
+                            Color c = App.AllScreenBitmap.GetPixel(x, y);
+                            r += c.R; g += c.G; b += c.B;
+                        }
+                    Assert.Equal(Color.FromArgb(r / 100, g / 100, b / 100).ToArgb(), image.GetPixel(125 - 50, 155 - 50).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(110 - 50, 150 - 50).ToArgb());
+                    Assert.Equal(Color.FromArgb(r / 100, g / 100, b / 100).ToArgb(), image.GetPixel(121 - 50, 151 - 50).ToArgb());
                 }
             }
         }
