@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Text;
 using System.Windows.Forms;
 
 namespace telnevel
@@ -16,13 +15,6 @@ namespace telnevel
         private readonly TextBox tbContent;
         private readonly Button btnSubmit;
         private readonly Button btnCancel;
-
-        /// <summary>
-        /// Encoding the file was read with, so OK writes it back the same way. A byte order mark
-        /// decides it; without one the file is taken as the system's default code page, which is
-        /// how the profile-string API that IniFile uses reads and writes it.
-        /// </summary>
-        private Encoding file_encoding = default_encoding();
 
         public AdvSetting()
         {
@@ -92,93 +84,26 @@ namespace telnevel
         }
 
         /// <summary>
-        /// Reads the settings file with its line ends made native, so a file written elsewhere
-        /// still shows one setting per line. A missing or unreadable file gives an empty text.
+        /// The settings file with its line ends made native; a missing file gives an empty text.
         /// </summary>
-        private string read_settings_file()
+        private static string read_settings_file()
         {
-            byte[] bytes;
-            try
-            {
-                if (!File.Exists(IniFile.path))
-                {
-                    return string.Empty;
-                }
-                bytes = File.ReadAllBytes(IniFile.path);
-            }
-            catch (Exception)
+            if (!File.Exists(IniFile.path))
             {
                 return string.Empty;
             }
-
-            int bom_length;
-            file_encoding = detect_encoding(bytes, out bom_length);
-            string text = file_encoding.GetString(bytes, bom_length, bytes.Length - bom_length);
-            return text.Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", Environment.NewLine);
+            string text = File.ReadAllText(IniFile.path);
+            return text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
         }
 
         /// <summary>
-        /// The encoding named by a byte order mark, with the mark's length; without a mark, the
-        /// default code page and length 0.
-        /// </summary>
-        private static Encoding detect_encoding(byte[] bytes, out int bom_length)
-        {
-            if (bytes.Length >= 3 && bytes[0] == 0xEF && bytes[1] == 0xBB && bytes[2] == 0xBF)
-            {
-                bom_length = 3;
-                return new UTF8Encoding(true);
-            }
-            if (bytes.Length >= 2 && bytes[0] == 0xFF && bytes[1] == 0xFE)
-            {
-                bom_length = 2;
-                return new UnicodeEncoding(false, true);
-            }
-            if (bytes.Length >= 2 && bytes[0] == 0xFE && bytes[1] == 0xFF)
-            {
-                bom_length = 2;
-                return new UnicodeEncoding(true, true);
-            }
-            bom_length = 0;
-            return default_encoding();
-        }
-
-        /// <summary>
-        /// The system's default code page without a byte order mark. Where that is UTF-8 (Mono on
-        /// Linux), Encoding.Default would write a mark, which the profile-string API would read as
-        /// part of the first section name.
-        /// </summary>
-        private static Encoding default_encoding()
-        {
-            if (Encoding.Default.CodePage == Encoding.UTF8.CodePage)
-            {
-                return new UTF8Encoding(false);
-            }
-            return Encoding.Default;
-        }
-
-        /// <summary>
-        /// Writes the text over the settings file, creating its folder when needed, and closes
-        /// with OK. When writing fails the message is shown and the dialog stays open with the
-        /// edits.
+        /// Writes the text over the settings file (UTF-8 without a byte order mark, which the
+        /// profile-string reader would take as part of the first section name) and closes with OK.
         /// </summary>
         private void btnSubmit_Click(object sender, EventArgs e)
         {
-            try
-            {
-                string folder = Path.GetDirectoryName(IniFile.path);
-                if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
-                {
-                    Directory.CreateDirectory(folder);
-                }
-                // WriteAllText writes the encoding's preamble, which is the byte order mark the
-                // file had (none for the default code page).
-                File.WriteAllText(IniFile.path, tbContent.Text, file_encoding);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, Lang.t("ErrorTitle"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return;
-            }
+            Directory.CreateDirectory(Path.GetDirectoryName(IniFile.path));
+            File.WriteAllText(IniFile.path, tbContent.Text);
             DialogResult = DialogResult.OK;
             Close();
         }
