@@ -33,16 +33,6 @@ namespace telnevel.Tests
             return bitmap;
         }
 
-        /// <summary>
-        /// Overlay.Start, after dropping the handler an earlier overlay left on the shared
-        /// selection's SizeChanged, which would reach that disposed form on the next drag.
-        /// </summary>
-        static Overlay Start(params string[] settings)
-        {
-            typeof(shot::telnevel.NoteSelection).GetField("SizeChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shot::telnevel.NoteManager.Selection, null);
-            return Overlay.Start(settings);
-        }
-
         static void AssertRows(Bitmap expected, int fromRow, Bitmap actual)
         {
             for (int y = 0; y < actual.Height; y++)
@@ -125,7 +115,7 @@ namespace telnevel.Tests
         [Fact]
         public void S9_DelayedCaptureCountsDownThenShowsANewCaptureWithoutTheCountdown()
         {
-            using (var overlay = Start())
+            using (var overlay = Overlay.Start())
             {
                 Form backdrop = null;
                 bool countdownShown = false;
@@ -169,7 +159,7 @@ namespace telnevel.Tests
                 ui.Start();
                 Assert.True(TestSupport.WaitFor(() => window != null && window.Visible));
                 Thread.Sleep(300);
-                var overlay = Start("[Tutorial]", "LongImage=True", "[Switch]", "AutoSaveEnable=True", "[Data]", "AutoSaveFilename=" + folder + "/");
+                var overlay = Overlay.Start("[Tutorial]", "LongImage=True", "[Switch]", "AutoSaveEnable=True", "[Data]", "AutoSaveFilename=" + folder + "/");
                 overlay.Drag(new Point(110, 150), new Point(310, 350));
                 overlay.Part<ToolStripMenuItem>("longImageToolStripMenuItem").PerformClick();
                 window.Invoke(new Action(window.Close));
@@ -194,7 +184,7 @@ namespace telnevel.Tests
             {
                 using (TestSupport.ShowBackdrop(Paint, new Rectangle(0, 0, 400, 300)))
                 {
-                    var overlay = Start("[Switch]", "AutoSaveEnable=True", "[Data]", "AutoSaveFilename=" + Path.Combine(folder, target));
+                    var overlay = Overlay.Start("[Switch]", "AutoSaveEnable=True", "[Data]", "AutoSaveFilename=" + Path.Combine(folder, target));
                     overlay.Drag(new Point(50, 60), new Point(150, 120));
                     region = shot::telnevel.NoteManager.Selection.Bounds.Size;
                     overlay.Part<ToolStripMenuItem>("saveToolStripMenuItem").PerformClick();
@@ -223,7 +213,7 @@ namespace telnevel.Tests
             string page = Path.Combine(folder, "page.html"), empty = Path.Combine(folder, "empty.html"), doc = Path.Combine(folder, "doc.doc");
             File.WriteAllText(page, "<html><body><p>notes</p></body></html>");
             File.WriteAllText(empty, "");
-            var overlay = Start("[Switch]", "AutoSaveEnable=True");
+            var overlay = Overlay.Start("[Switch]", "AutoSaveEnable=True");
             using (var red = new Bitmap(8, 4))
             using (var blue = new Bitmap(8, 4))
             {

@@ -16,16 +16,28 @@ namespace telnevel.Tests
     class Overlay : shot::telnevel.NoteForm
     {
         /// <summary>
-        /// Clears the notes, the undo history and the selection a previous overlay left, points
+        /// The program makes one overlay a run; earlier test overlays leave their handlers on the
+        /// static note events and may keep their share server open.
+        /// </summary>
+        public static void ReleaseEarlierOverlays()
+        {
+            FieldInfo changed = typeof(NoteManager).GetField("ActivityNoteChanged", BindingFlags.NonPublic | BindingFlags.Static);
+            var earlier = (System.Delegate)changed.GetValue(null);
+            foreach (System.Delegate handler in earlier == null ? new System.Delegate[0] : earlier.GetInvocationList())
+                typeof(shot::telnevel.NoteForm).GetMethod("StopHttpServer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler.Target, null);
+            changed.SetValue(null, null);
+            typeof(shot::telnevel.NoteSelection).GetField("SizeChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(NoteManager.Selection, null);
+        }
+
+        /// <summary>
+        /// Clears the notes, the undo history (and a transaction left open) and the selection a
+        /// previous overlay left, points
         /// the settings at a new conf.ini with the given lines, and shows a new overlay.
         /// </summary>
         public static Overlay Start(params string[] settings)
         {
             IniFile.path = TestSupport.NewSettings(settings);
-            // The program makes one overlay a run; earlier test overlays leave their handlers on
-            // these static events and may leave a transaction open.
-            typeof(NoteManager).GetField("ActivityNoteChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(shot::telnevel.NoteSelection).GetField("SizeChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(NoteManager.Selection, null);
+            ReleaseEarlierOverlays();
             NoteHistory.EndTransation();
             while (NoteHistory.CanUndo) NoteHistory.Undo();
             NoteManager.ActivityNote = NoteManager.Selection;
@@ -65,21 +77,6 @@ namespace telnevel.Tests
             Message msg = Message.Create(Handle, 0x100, new System.IntPtr((int)(keyData & Keys.KeyCode)), System.IntPtr.Zero);
             return ProcessCmdKey(ref msg, keyData);
         }
-
-        /// <summary>
-        /// Closes before it goes, so the share server stops as at the program's own exit.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && !m_Closing && Visible)
-            {
-                m_Closing = true;
-                Close();
-            }
-            base.Dispose(disposing);
-        }
-
-        bool m_Closing;
 
         MouseEventArgs At(Point p, int clicks = 1, MouseButtons button = MouseButtons.Left)
         {

@@ -21,42 +21,12 @@ using NoteDrawTypeControl = shot::telnevel.NoteDrawTypeControl;
 using NoteForm = shot::telnevel.NoteForm;
 using NoteHttpServer = shot::telnevel.NoteHttpServer;
 using NoteManager = shot::telnevel.NoteManager;
-using NoteSelection = shot::telnevel.NoteSelection;
 using QrCodeForm = shot::telnevel.QrCodeForm;
 
 namespace telnevel.Tests
 {
-    public class ShareTests : IDisposable
+    public class ShareTests
     {
-        public ShareTests() { DropOldOverlays(); }
-
-        public void Dispose() { DropOldOverlays(); }
-
-        /// <summary>
-        /// A disposed overlay stays subscribed to the shared selection and notes and keeps the
-        /// share port, since only closing stops them; this detaches such overlays and stops their
-        /// servers.
-        /// </summary>
-        static void DropOldOverlays()
-        {
-            Detach(typeof(NoteSelection), NoteManager.Selection, "SizeChanged");
-            Detach(typeof(NoteManager), null, "ActivityNoteChanged");
-        }
-
-        static void Detach(Type type, object owner, string eventName)
-        {
-            FieldInfo field = type.GetField(eventName, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
-            var all = (Delegate)field.GetValue(owner);
-            foreach (Delegate handler in all == null ? new Delegate[0] : all.GetInvocationList())
-            {
-                var form = handler.Target as NoteForm;
-                if (form == null || !form.IsDisposed) continue;
-                typeof(NoteForm).GetMethod("StopHttpServer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                all = Delegate.Remove(all, handler);
-            }
-            field.SetValue(owner, all);
-        }
-
         /// <summary>
         /// A raw HTTP exchange: the head up to the blank line and the body bytes after it.
         /// </summary>
@@ -221,6 +191,7 @@ namespace telnevel.Tests
         [Fact]
         public void S8_BusyPortDisablesTheQrButtonAndTheOverlayGoesOn()
         {
+            Overlay.ReleaseEarlierOverlays();
             var blocker = new TcpListener(IPAddress.Any, App.ListenPort);
             blocker.Start();
             try
