@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -20,13 +21,23 @@ namespace telnevel.Tests
         }
 
         /// <summary>
-        /// A conf.ini with the given lines in a new folder, telemetry off unless the lines say
-        /// otherwise; returns its path.
+        /// A conf.ini with the given lines in a new folder, with telemetry off unless the lines
+        /// say otherwise; returns its path. Only the first section of a name is read, so the
+        /// switch goes into the lines' own [Switch] section where they have one.
         /// </summary>
         public static string NewSettings(params string[] lines)
         {
+            var all = new List<string>(lines);
+            int at = all.IndexOf("[Switch]");
+            if (at < 0)
+            {
+                all.Add("[Switch]");
+                at = all.Count - 1;
+            }
+            if (!all.Exists(line => line.StartsWith("TelemetryEnabled=")))
+                all.Insert(at + 1, "TelemetryEnabled=False");
             string path = Path.Combine(NewFolder(), "conf.ini");
-            File.WriteAllText(path, string.Join("\n", lines) + "\n[Switch]\nTelemetryEnabled=False\n");
+            File.WriteAllText(path, string.Join("\n", all) + "\n");
             return path;
         }
 

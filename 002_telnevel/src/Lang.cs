@@ -40,6 +40,7 @@ namespace telnevel
             { "MenuLongImage", new string[] { "Scrolling capture", "长截图" } },
             { "MenuShortcut", new string[] { "Keyboard shortcuts", "快捷键说明" } },
             { "MenuShowDonate", new string[] { "Supporters", "赞助者名单" } },
+            { "MenuDonate", new string[] { "Donate", "赞助" } },
             { "MenuFeedback", new string[] { "Feedback", "意见反馈" } },
             { "MenuAbout", new string[] { "About", "关于" } },
             { "MenuExit", new string[] { "Exit", "退出" } },

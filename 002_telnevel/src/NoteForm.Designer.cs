@@ -69,6 +69,7 @@ namespace telnevel
             this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
             this.shortcutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.updateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.donateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.supportCenterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -234,6 +235,7 @@ namespace telnevel
             this.toolStripSeparator5,
             this.shortcutToolStripMenuItem,
             this.updateToolStripMenuItem,
+            this.donateToolStripMenuItem,
             this.supportCenterToolStripMenuItem,
             this.toolStripSeparator3,
             this.aboutToolStripMenuItem});
@@ -364,6 +366,13 @@ namespace telnevel
             this.updateToolStripMenuItem.Size = new System.Drawing.Size(172, 22);
             this.updateToolStripMenuItem.Text = Lang.t("MenuShowDonate");
             this.updateToolStripMenuItem.Click += new System.EventHandler(this.updateToolStripMenuItem_Click);
+            // 
+            // donateToolStripMenuItem
+            // 
+            this.donateToolStripMenuItem.Name = "donateToolStripMenuItem";
+            this.donateToolStripMenuItem.Size = new System.Drawing.Size(172, 22);
+            this.donateToolStripMenuItem.Text = Lang.t("MenuDonate");
+            this.donateToolStripMenuItem.Click += new System.EventHandler(this.donateToolStripMenuItem_Click);
             // 
             // supportCenterToolStripMenuItem
             // 
@@ -618,6 +627,7 @@ namespace telnevel
         private ToolStripSeparator toolStripSeparator2;
         private ToolStripSeparator toolStripSeparator3;
         private ToolStripMenuItem updateToolStripMenuItem;
+        private ToolStripMenuItem donateToolStripMenuItem;
         private ToolStripMenuItem aboutToolStripMenuItem;
         private ToolStripMenuItem s1ToolStripMenuItem;
         private ToolStripSeparator toolStripSeparator4;
