@@ -9,11 +9,8 @@ using Xunit;
 using App = shot::telnevel.App;
 using NoteHistory = shot::telnevel.NoteHistory;
 using NoteManager = shot::telnevel.NoteManager;
-using NoteObject = shot::telnevel.NoteObject;
 using NoteRectangle = shot::telnevel.NoteRectangle;
 using NoteEllipse = shot::telnevel.NoteEllipse;
-using NoteStep = shot::telnevel.NoteStep<System.Drawing.Rectangle>;
-using NoteStepType = shot::telnevel.NoteStepType;
 
 namespace telnevel.Tests
 {

@@ -37,11 +37,6 @@ namespace telnevel.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", TestSupport.NewFolder());
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
         [Fact]
         public void S11_SubmitRefusesAHotKeyWithoutCtrlOrAltThenStoresEveryValue()
         {
@@ -57,16 +52,16 @@ namespace telnevel.Tests
                     Setting dialog = Application.OpenForms.OfType<Setting>().FirstOrDefault(f => f.Visible);
                     if (dialog == null) return;
                     timer.Dispose();
-                    Field<shot::telnevel.NoteLabelCode>(dialog, "lcCtrl").Checked = false;
-                    Field<Button>(dialog, "btnSubmit").PerformClick();
-                    error = Field<Label>(dialog, "lbError").Text;
+                    TestSupport.Field<shot::telnevel.NoteLabelCode>(dialog, "lcCtrl").Checked = false;
+                    TestSupport.Field<Button>(dialog, "btnSubmit").PerformClick();
+                    error = TestSupport.Field<Label>(dialog, "lbError").Text;
                     afterRefusal = File.ReadAllText(IniFile.path);
-                    Field<shot::telnevel.NoteLabelCode>(dialog, "lcCtrl").Checked = true;
-                    Field<shot::telnevel.NoteLabelCode>(dialog, "lcShift").Checked = true;
-                    Field<ComboBox>(dialog, "cbAlphabel").Text = "S";
+                    TestSupport.Field<shot::telnevel.NoteLabelCode>(dialog, "lcCtrl").Checked = true;
+                    TestSupport.Field<shot::telnevel.NoteLabelCode>(dialog, "lcShift").Checked = true;
+                    TestSupport.Field<ComboBox>(dialog, "cbAlphabel").Text = "S";
                     foreach (string box in new[] { "cbRemenberRegion", "cbShowColor", "cbScaleAnnotationsWithDpi", "cbAutoSave" })
-                        Field<CheckBox>(dialog, box).Checked = !Field<CheckBox>(dialog, box).Checked;
-                    Field<Button>(dialog, "btnSubmit").PerformClick();
+                        TestSupport.Field<CheckBox>(dialog, box).Checked = !TestSupport.Field<CheckBox>(dialog, box).Checked;
+                    TestSupport.Field<Button>(dialog, "btnSubmit").PerformClick();
                     if (dialog.Visible) dialog.Close();
                 };
                 timer.Start();

@@ -73,11 +73,6 @@ namespace telnevel.Tests
             return port;
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
         /// <summary>
         /// Runs the requests on a background thread once the QR window is up, while the
         /// caller's action holds the modal dialog; pumps messages until they are done, since the
@@ -125,10 +120,7 @@ namespace telnevel.Tests
             {
                 overlay.Drag(new Point(50, 50), new Point(250, 200));
                 var tools = overlay.Part<NoteDrawTypeControl>("ToolType");
-                // Mono's PerformClick does not raise the ItemClicked the tool buttons go by.
-                var rectangle = Field<ToolStripButton>(tools, "btnRectangle");
-                typeof(NoteDrawTypeControl).GetMethod("ToolStripItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(tools, new object[] { rectangle.Owner, new ToolStripItemClickedEventArgs(rectangle) });
+                overlay.Tool("btnRectangle");
                 overlay.Drag(new Point(80, 80), new Point(150, 150));
                 var qr = overlay.Part<QrCodeForm>("m_QrCodeForm");
 
@@ -223,9 +215,9 @@ namespace telnevel.Tests
                 {
                     if (!qr.Visible) return;
                     timer.Stop();
-                    codeShown = Field<Panel>(qr, "panel1").Visible;
-                    supportShown = Field<Panel>(qr, "m_SupportPanel").Visible;
-                    support = Field<PictureBox>(qr, "m_SupportImage").Image;
+                    codeShown = TestSupport.Field<Panel>(qr, "panel1").Visible;
+                    supportShown = TestSupport.Field<Panel>(qr, "m_SupportPanel").Visible;
+                    support = TestSupport.Field<PictureBox>(qr, "m_SupportImage").Image;
                     qr.Hide();
                 };
                 timer.Start();

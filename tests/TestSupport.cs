@@ -42,6 +42,14 @@ namespace telnevel.Tests
         }
 
         /// <summary>
+        /// A private field of a window or control, such as one of its controls.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
         /// A plain window of one colour on the screen, so a capture has something to show.
         /// </summary>
         public static System.Windows.Forms.Form ShowBackdrop(System.Drawing.Color color, System.Drawing.Rectangle bounds)
