@@ -115,13 +115,14 @@ namespace telnevel.Tests
         [Fact]
         public void S8_QrButtonSharesTheAnnotatedSelection()
         {
-            using (TestSupport.ShowBackdrop(Color.White, new Rectangle(0, 0, 400, 300)))
+            using (TestSupport.ShowBackdrop(Color.White, new Rectangle(0, 0, 400, 400)))
             using (var overlay = Overlay.Start("[UserSetting]", "SelectedPenWidth=5", "SelectedColor=#00FF00"))
             {
-                overlay.Drag(new Point(50, 50), new Point(250, 200));
+                // Low enough that the info panel goes above the selection, clear of the toolbar.
+                overlay.Drag(new Point(50, 150), new Point(250, 300));
                 var tools = overlay.Part<NoteDrawTypeControl>("ToolType");
                 overlay.Tool("btnRectangle");
-                overlay.Drag(new Point(80, 80), new Point(150, 150));
+                overlay.Drag(new Point(80, 180), new Point(150, 250));
                 var qr = overlay.Part<QrCodeForm>("m_QrCodeForm");
 
                 Reply page = null, png = null, other = null;
@@ -150,6 +151,11 @@ namespace telnevel.Tests
                 }
                 Assert.StartsWith("HTTP/1.0 200", other.Head);
                 Assert.Contains(Lang.t("ShareExpired"), other.Text);
+
+                // Once the window has closed, the toolbar takes a real click on its QR button again.
+                Point button = tools.btnQrCode.Owner.PointToScreen(new Point(tools.btnQrCode.Bounds.X + tools.btnQrCode.Width / 2, tools.btnQrCode.Bounds.Y + tools.btnQrCode.Height / 2));
+                WhileQrShown(qr, () => Process.Start("sh", "-c \"xdotool mousemove " + button.X + " " + button.Y + "; sleep 0.3; xdotool click 1\""),
+                    () => Get("/" + App.IdCode + ".html"));
             }
         }
 

@@ -907,6 +907,10 @@ namespace telnevel
             m_QrCodeForm.UpdateSupportCode(telnevel.Properties.Resources.SupportQrZh, string.Empty, null, string.Empty);
             m_QrCodeForm.lbTopText.Text = title;
             m_QrCodeForm.ShowDialog();
+            // ShowDialog disabled this form; a dialog ended by Hide raises no FormClosed, which is
+            // where Mono enables it again, so it is enabled and given back the keyboard here.
+            Enabled = true;
+            Focus();
             m_Mask = false;
             m_MainMask = false;
             Invalidate();
