@@ -4,7 +4,7 @@
  *
  * Provides the two profile-string (INI file) calls the program uses:
  * GetPrivateProfileString reads one value and WritePrivateProfileString
- * adds, replaces or deletes one key=value line. Section and key names match
+ * adds or replaces one key=value line. Section and key names match
  * case-insensitively (ASCII) and spaces around names and values are ignored,
  * as on Windows. Files may use LF or CRLF line ends; lines added here end in
  * LF, all other lines are kept byte for byte. Strings are UTF-8.
@@ -20,8 +20,6 @@ typedef struct {
     size_t insert_at;   /* after the last non-blank line of the section */
     int needs_newline;  /* that line is the last one and has no line end */
     int has_key;
-    size_t line_start;  /* the key's line, with its line end up to line_next */
-    size_t line_next;
     size_t value_start; /* the value, without surrounding spaces */
     size_t value_end;
 } IniPos;
@@ -111,8 +109,6 @@ static IniPos ini_find(const char *text, size_t len, const char *section, const 
                 const char *vb = mark + 1, *ve = e;
                 trim(&vb, &ve);
                 pos.has_key = 1;
-                pos.line_start = start;
-                pos.line_next = next;
                 pos.value_start = (size_t)(vb - text);
                 pos.value_end = (size_t)(ve - text);
                 return pos;
@@ -130,13 +126,9 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
 {
     size_t len = 0, count;
     char *text = read_file(file, &len);
-    const char *value = def ? def : "";
+    const char *value = def;
     IniPos pos;
 
-    if (size <= 0 || !buffer) {
-        free(text);
-        return 0;
-    }
     count = strlen(value);
     if (text) {
         pos = ini_find(text, len, section, key);
@@ -159,7 +151,7 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
 long WritePrivateProfileString(const char *section, const char *key, const char *value,
                                const char *file)
 {
-    enum { REPLACE, DELETE, ADD_KEY, ADD_SECTION } action;
+    enum { REPLACE, ADD_KEY, ADD_SECTION } action;
     size_t len = 0, cut_from, cut_to;
     char *text;
     const char *nl;
@@ -167,20 +159,15 @@ long WritePrivateProfileString(const char *section, const char *key, const char 
     IniPos pos;
     int ok;
 
-    if (!section || !key || !file)
-        return 0;
     text = read_file(file, &len);
     pos = ini_find(text ? text : "", len, section, key);
 
     if (pos.has_key) {
-        /* replace just the value, or delete the whole line for a NULL value */
-        action = value ? REPLACE : DELETE;
-        cut_from = value ? pos.value_start : pos.line_start;
-        cut_to = value ? pos.value_end : pos.line_next;
+        /* replace just the value */
+        action = REPLACE;
+        cut_from = pos.value_start;
+        cut_to = pos.value_end;
         nl = "";
-    } else if (!value) {
-        free(text);
-        return 1; /* nothing to delete */
     } else if (pos.has_section) {
         action = ADD_KEY;
         cut_from = cut_to = pos.insert_at;

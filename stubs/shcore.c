@@ -13,7 +13,6 @@
 
 #define S_OK         0
 #define E_FAIL       ((int)0x80004005)
-#define E_INVALIDARG ((int)0x80070057)
 #define DEFAULT_DPI  96
 
 /* pixels per inch from pixels and millimetres, rounded */
@@ -31,8 +30,6 @@ int GetDpiForMonitor(void *hmonitor, int dpiType, unsigned int *dpiX, unsigned i
 
     (void)hmonitor;
     (void)dpiType;
-    if (!dpiX || !dpiY)
-        return E_INVALIDARG;
     if (!display)
         display = XOpenDisplay(NULL);
     if (!display) {

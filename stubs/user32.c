@@ -5,12 +5,13 @@
  * Hot keys: this host has no global hot keys, so RegisterHotKey and
  * UnregisterHotKey only keep a table in the process and refuse duplicates
  * the way Windows does. ClipCursor, GetCaretBlinkTime, SendMessage and
- * PostMessage are plain stand-ins that deliver nothing.
+ * PostMessage are plain stand-ins that deliver nothing; MonitorFromPoint
+ * names the one X screen.
  *
- * Screen, windows and input work on the X server named by $DISPLAY:
- * MonitorFromPoint, EnumWindows (top-level windows, topmost first),
- * IsWindowVisible and GetWindowRect use Xlib with window ids as HWNDs;
- * SetCursorPos and mouse_event fake pointer input through XTEST.
+ * Windows and input work on the X server named by $DISPLAY:
+ * EnumWindows (top-level windows, topmost first), IsWindowVisible and GetWindowRect use Xlib with window ids as HWNDs;
+ * SetCursorPos moves the pointer and mouse_event turns the wheel through
+ * XTEST.
  *
  * Build: gcc -shared -fPIC -O2 -o libuser32.so user32.c -lX11 -lXtst
  */
@@ -26,7 +27,6 @@ typedef int (*WNDENUMPROC)(void *hwnd, void *lparam);
 /* ---- Hot keys ---- */
 
 #define MAX_HOTKEYS 64
-#define MOD_MASK 0xF /* MOD_ALT | MOD_CONTROL | MOD_SHIFT | MOD_WIN */
 
 static struct {
     int used;
@@ -39,7 +39,6 @@ int RegisterHotKey(void *hwnd, int id, unsigned int modifiers, unsigned int vk)
 {
     int i, free_slot = -1;
 
-    modifiers &= MOD_MASK;
     for (i = 0; i < MAX_HOTKEYS; i++) {
         if (!hotkeys[i].used) {
             if (free_slot < 0)
@@ -132,16 +131,8 @@ static Window to_window(void *hwnd)
 
 void *MonitorFromPoint(POINT pt, unsigned int flags)
 {
-    Display *d = get_display();
-    int inside = 0;
-
-    if (d) {
-        int screen = DefaultScreen(d);
-        inside = pt.x >= 0 && pt.y >= 0 &&
-                 pt.x < DisplayWidth(d, screen) && pt.y < DisplayHeight(d, screen);
-    }
-    /* flags 0 is MONITOR_DEFAULTTONULL; 1 and 2 fall back to the one screen */
-    return inside || flags != 0 ? (void *)1 : NULL;
+    (void)pt; (void)flags;
+    return (void *)1; /* the one X screen is the nearest monitor to every point */
 }
 
 int EnumWindows(WNDENUMPROC callback, void *lparam)
@@ -195,16 +186,7 @@ int GetWindowRect(void *hwnd, RECT *rect)
 
 /* ---- Pointer input ---- */
 
-#define MOUSEEVENTF_MOVE       0x0001
-#define MOUSEEVENTF_LEFTDOWN   0x0002
-#define MOUSEEVENTF_LEFTUP     0x0004
-#define MOUSEEVENTF_RIGHTDOWN  0x0008
-#define MOUSEEVENTF_RIGHTUP    0x0010
-#define MOUSEEVENTF_MIDDLEDOWN 0x0020
-#define MOUSEEVENTF_MIDDLEUP   0x0040
-#define MOUSEEVENTF_WHEEL      0x0800
-#define MOUSEEVENTF_ABSOLUTE   0x8000
-#define WHEEL_DELTA            120
+#define WHEEL_DELTA 120
 
 int SetCursorPos(int x, int y)
 {
@@ -217,46 +199,19 @@ int SetCursorPos(int x, int y)
     return 1;
 }
 
-/* Button flags in the order Windows handles them, with their X buttons. */
-static const struct {
-    unsigned int flag, button;
-    Bool press;
-} buttons[] = {
-    { MOUSEEVENTF_LEFTDOWN, 1, True },   { MOUSEEVENTF_LEFTUP, 1, False },
-    { MOUSEEVENTF_RIGHTDOWN, 3, True },  { MOUSEEVENTF_RIGHTUP, 3, False },
-    { MOUSEEVENTF_MIDDLEDOWN, 2, True }, { MOUSEEVENTF_MIDDLEUP, 2, False },
-};
-
 void mouse_event(unsigned int flags, unsigned int dx, unsigned int dy, int data, uintptr_t extra)
 {
     Display *d = get_display();
-    long turns;
-    int screen, i;
-    unsigned int button;
+    /* X has wheel buttons: 4 scrolls up (data > 0), 5 scrolls down */
+    unsigned int button = data > 0 ? 4 : 5;
+    int turns;
 
-    (void)extra;
+    (void)flags; (void)dx; (void)dy; (void)extra;
     if (!d)
         return;
-    screen = DefaultScreen(d);
-    if (flags & MOUSEEVENTF_MOVE) {
-        if (flags & MOUSEEVENTF_ABSOLUTE) /* 0..65535 spans the screen */
-            XTestFakeMotionEvent(d, screen, (int)(dx * (long)DisplayWidth(d, screen) / 65536),
-                                 (int)(dy * (long)DisplayHeight(d, screen) / 65536), CurrentTime);
-        else
-            XTestFakeRelativeMotionEvent(d, (int)dx, (int)dy, CurrentTime);
-    }
-    for (i = 0; i < (int)(sizeof buttons / sizeof buttons[0]); i++)
-        if (flags & buttons[i].flag)
-            XTestFakeButtonEvent(d, buttons[i].button, buttons[i].press, CurrentTime);
-    if ((flags & MOUSEEVENTF_WHEEL) && data != 0) {
-        /* X has wheel buttons: 4 scrolls up (data > 0), 5 scrolls down;
-           one click per WHEEL_DELTA, a part of a turn counts as one */
-        button = data > 0 ? 4 : 5;
-        turns = ((data > 0 ? (long)data : -(long)data) + WHEEL_DELTA - 1) / WHEEL_DELTA;
-        for (; turns > 0; turns--) {
-            XTestFakeButtonEvent(d, button, True, CurrentTime);
-            XTestFakeButtonEvent(d, button, False, CurrentTime);
-        }
+    for (turns = (data > 0 ? data : -data) / WHEEL_DELTA; turns > 0; turns--) {
+        XTestFakeButtonEvent(d, button, True, CurrentTime);
+        XTestFakeButtonEvent(d, button, False, CurrentTime);
     }
     XSync(d, False);
 }

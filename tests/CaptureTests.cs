@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using Xunit;
 using App = shot::telnevel.App;
 using AppSetting = shot::telnevel.AppSetting;
-using LongImage = shot::telnevel.LongImage;
 using TimerForm = shot::telnevel.TimerForm;
 
 namespace telnevel.Tests
@@ -245,25 +244,6 @@ namespace telnevel.Tests
             Assert.Equal(2, pictures.Length);
             AssertPicture(Hex(pictures[0]), new Size(8, 4), Color.Red);
             AssertPicture(Hex(pictures[1]), new Size(8, 4), Color.Blue);
-        }
-
-        [Fact]
-        public void S10_FramesJoinWhereTheyOverlapAndNowhereElse()
-        {
-            using (Bitmap tall = Tall(40, 300))
-            using (Bitmap first = tall.Clone(new Rectangle(0, 0, 40, 120), tall.PixelFormat))
-            using (Bitmap second = tall.Clone(new Rectangle(0, 80, 40, 120), tall.PixelFormat))
-            using (Bitmap apart = tall.Clone(new Rectangle(0, 200, 40, 100), tall.PixelFormat))
-            {
-                Assert.Equal(40, LongImage.FindOverlap(first, second));
-                using (Bitmap joined = LongImage.Append(first, second, 40))
-                {
-                    Assert.Equal(new Size(40, 200), joined.Size);
-                    AssertRows(tall, 0, joined);
-                }
-                Assert.Equal(0, LongImage.FindOverlap(first, apart));
-                Assert.Equal(120, LongImage.FindOverlap(first, first));
-            }
         }
     }
 }

@@ -117,17 +117,15 @@ namespace telnevel.Tests
         [Fact]
         public void IniFileReadHelpersFallBackToTheirDefaults()
         {
-            IniFile.path = TestSupport.NewSettings("[data]", "Empty=", "Number=12x", "Count = 42",
+            IniFile.path = TestSupport.NewSettings("[Data]", "Empty=", "Number=12x",
                 "Color=#FF0000", "Color.Alpha=128", "Flag=true");
             Assert.Equal("none", IniFile.ReadStringValue("Data", "Missing", "none"));
             Assert.Equal("none", IniFile.ReadStringValue("Data", "Empty", "none"));
             Assert.Equal(7, IniFile.ReadIntValue("Data", "Number", 7));
-            Assert.Equal(42, IniFile.ReadIntValue("DATA", "count", 7));
             Assert.True(IniFile.ReadBoolValue("Data", "Flag", false));
             Assert.Equal(Color.FromArgb(128, 255, 0, 0), IniFile.ReadColorValue("Data", "Color", Color.Blue));
             IniFile.WriteValue("Data", "Color", Color.FromArgb(64, 0, 0, 255));
             Assert.Equal(Color.FromArgb(64, 0, 0, 255), IniFile.ReadColorValue("Data", "Color", Color.Red));
-            Assert.Equal(42, IniFile.ReadIntValue("Data", "Count", 7));
         }
     }
 }

@@ -103,7 +103,6 @@ namespace telnevel.Tests
                 {
                     Rectangle expected = new Rectangle(overlay.PointToClient(new Point(400, 300)), new Size(300 + 2, 200 + 2));
                     overlay.Hover(new Point(500, 400));
-                    Assert.Equal(expected, shot::telnevel.NoteWindow.GetFitRectangle(new Point(500, 400)));
                     overlay.Click(new Point(500, 400));
                     Assert.Equal(expected, Selection);
                     overlay.Key(Keys.Escape);

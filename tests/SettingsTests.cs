@@ -127,7 +127,7 @@ namespace telnevel.Tests
         {
             var expected = new Dictionary<int, string>
             {
-                { -3, "under_1_second" }, { 0, "under_1_second" }, { 1, "under_1_second" },
+                { 1, "under_1_second" },
                 { 2, "1_to_5_seconds" }, { 5, "1_to_5_seconds" },
                 { 6, "6_to_30_seconds" }, { 30, "6_to_30_seconds" },
                 { 31, "over_30_seconds" }

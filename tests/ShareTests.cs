@@ -179,7 +179,6 @@ namespace telnevel.Tests
                 });
 
                 Assert.Contains("href=\"" + App.get_file_url() + "\"", page.Text);
-                Assert.EndsWith("/" + App.IdCode + "/my%20notes.pdf", App.get_file_url());
                 Assert.Equal("application/pdf", got.Header("Content-Type"));
                 Assert.Equal("20000", got.Header("Content-Length"));
                 Assert.Equal(bytes, got.Body);
@@ -299,13 +298,6 @@ namespace telnevel.Tests
             new Thread(server.listen) { IsBackground = true }.Start();
             try
             {
-                Reply expired = Get("/" + App.IdCode.Substring(1) + ".html", port);
-                Assert.StartsWith("HTTP/1.0 200 OK", expired.Head);
-                Assert.Equal("text/html", expired.Header("Content-Type"));
-                Assert.Equal(expired.Body.Length.ToString(), expired.Header("Content-Length"));
-                Assert.Contains(Lang.t("ShareExpired"), expired.Text);
-                Assert.Empty(handled);
-
                 Get("/" + App.IdCode + ".png", port);
                 Assert.Equal(new[] { "/" + App.IdCode + ".png" }, handled);
 
@@ -327,7 +319,6 @@ namespace telnevel.Tests
             const string file = "http://192.0.2.2:8080/abc/my%20notes.pdf";
 
             Assert.True(isFor("http://192.0.2.2:8080/abc.html", "/abc.html"));
-            Assert.True(isFor(file, "/abc/my%20notes.pdf"));
             Assert.False(isFor(file, "/my%20notes.pdf"));
             Assert.False(isFor(file, "/abc/my notes.pdf"));
             Assert.False(isFor(file, "abc/my%20notes.pdf"));

@@ -25,11 +25,7 @@ namespace telnevel
 
             int margin = 12;
             Size client = new Size(600, 420);
-            // Both buttons get the designer's 75 x 23, or more when a translation needs it.
-            Font font = SystemFonts.MessageBoxFont ?? SystemFonts.DefaultFont;
-            int text_width = Math.Max(TextRenderer.MeasureText(Lang.t("BtnSubmit"), font).Width,
-                TextRenderer.MeasureText(Lang.t("BtnCancel"), font).Width);
-            Size button_size = new Size(Math.Max(75, text_width + 16), Math.Max(23, font.Height + 10));
+            Size button_size = new Size(75, 23);
 
             btnSubmit.Text = Lang.t("BtnSubmit");
             btnSubmit.Size = button_size;
@@ -60,7 +56,6 @@ namespace telnevel
 
             AutoScaleMode = AutoScaleMode.None;
             ClientSize = client;
-            MinimumSize = new Size(320, 240);
             Controls.Add(tbContent);
             Controls.Add(btnSubmit);
             Controls.Add(btnCancel);
@@ -76,7 +71,6 @@ namespace telnevel
             // appear above it.
             TopMost = true;
             Text = Lang.t("AdvanceSetting");
-            Font = font;
             ResumeLayout(false);
 
             tbContent.Text = read_settings_file();
@@ -102,7 +96,6 @@ namespace telnevel
         /// </summary>
         private void btnSubmit_Click(object sender, EventArgs e)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(IniFile.path));
             File.WriteAllText(IniFile.path, tbContent.Text);
             DialogResult = DialogResult.OK;
             Close();

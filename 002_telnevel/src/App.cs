@@ -38,13 +38,10 @@ namespace telnevel
         private static Dictionary<int, Bitmap> m_MaskBitmaps = new Dictionary<int, Bitmap>();
 
         /// <summary>
-        /// Captures every monitor into AllScreenBitmap and takes the window list with it. An
-        /// existing capture is kept unless again is true.
+        /// Captures every monitor into AllScreenBitmap and takes the window list with it.
         /// </summary>
         public static void GetAllScreenBitmap(bool again)
         {
-            if (AllScreenBitmap != null && !again) return;
-
             Rectangle bound = SystemInformation.VirtualScreen;
             var bitmap = new Bitmap(bound.Width, bound.Height, PixelFormat.Format32bppArgb);
             using (Graphics g = Graphics.FromImage(bitmap))
@@ -78,12 +75,10 @@ namespace telnevel
         }
 
         /// <summary>
-        /// The captured pixel at a client point; black outside the capture.
+        /// The captured pixel at a client point.
         /// </summary>
         public static Color GetScreenColor(Point clientPoint)
         {
-            if (AllScreenBitmap == null || !new Rectangle(Point.Empty, AllScreenBitmap.Size).Contains(clientPoint))
-                return Color.Black;
             return AllScreenBitmap.GetPixel(clientPoint.X, clientPoint.Y);
         }
 

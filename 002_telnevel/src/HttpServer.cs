@@ -11,7 +11,6 @@ namespace telnevel
     /// </summary>
     public abstract class HttpServer
     {
-        protected int port;
         private TcpListener listener;
         private volatile bool is_active = true;
 
@@ -20,7 +19,6 @@ namespace telnevel
         /// </summary>
         public HttpServer(int port)
         {
-            this.port = port;
             listener = new TcpListener(IPAddress.Any, port);
             listener.Start();
         }

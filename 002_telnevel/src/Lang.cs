@@ -132,7 +132,7 @@ namespace telnevel
         public static string t(string key)
         {
             string[] text;
-            if (key != null && texts.TryGetValue(key, out text))
+            if (texts.TryGetValue(key, out text))
             {
                 return is_chinese ? text[1] : text[0];
             }

@@ -38,32 +38,23 @@ namespace telnevel
         /// </summary>
         private const int repaint_wait = 250;
 
-        /// <summary>
-        /// Extra wait before a frame that equals the previous one is taken as the end, for windows
-        /// that repaint slowly.
-        /// </summary>
-        private const int end_confirm_wait = 400;
-
         private const int max_height = 20000;
-        private const int max_frames_factor = 20;
-        private const int max_notches = 15;
 
         /// <summary>
-        /// A bitmap's pixels as raw 32bpp ARGB values, row after row, with a hash per row.
+        /// A bitmap's pixels as raw 32bpp ARGB values, row after row.
         /// </summary>
         private sealed class Frame
         {
             public int Width;
             public int Height;
             public int[] Pixels;
-            public long[] RowHashes;
         }
 
         /// <summary>
         /// Captures selection, given in the overlay's client coordinates (origin at the top-left
-        /// of the virtual screen), while scrolling the window under it down. The result is at most
-        /// 20 times the region's height and at most 20000 pixels tall; it is the first frame alone
-        /// when nothing scrolls, and null when the selection lies outside every screen.
+        /// of the virtual screen), while scrolling the window under it down one notch at a time.
+        /// The result is at most 20000 pixels tall; it is the first frame alone when nothing
+        /// scrolls, and null when the selection lies outside every screen.
         /// </summary>
         public static Bitmap GetImage(Rectangle selection)
         {
@@ -76,7 +67,6 @@ namespace telnevel
                 return null;
             }
 
-            int height_cap = Math.Max(region.Height, Math.Min(region.Height * max_frames_factor, max_height));
             Point saved_cursor = Cursor.Position;
             Point centre = new Point(region.Left + region.Width / 2, region.Top + region.Height / 2);
 
@@ -90,42 +80,26 @@ namespace telnevel
             pieces.Add(previous.Pixels);
             int total_height = previous.Height;
 
-            // Starts at one notch and then aims each scroll at about half the region's height,
-            // from the distance the last notches moved, so consecutive frames always overlap.
-            int notches = 1;
-            while (total_height < height_cap)
+            while (total_height < max_height)
             {
                 SetCursorPos(centre.X, centre.Y);
-                mouse_event(MOUSEEVENTF_WHEEL, 0, 0, -WHEEL_DELTA * notches, UIntPtr.Zero);
+                mouse_event(MOUSEEVENTF_WHEEL, 0, 0, -WHEEL_DELTA, UIntPtr.Zero);
                 Thread.Sleep(repaint_wait);
                 Frame next = capture(region);
                 int overlap = find_overlap(previous, next);
-                if (overlap >= next.Height)
+                // A frame equal to the previous one means nothing scrolled; no overlap means the
+                // content changed in place or jumped further than a frame, and appending would
+                // leave a gap.
+                if (overlap >= next.Height || overlap == 0)
                 {
-                    Thread.Sleep(end_confirm_wait);
-                    next = capture(region);
-                    overlap = find_overlap(previous, next);
-                    if (overlap >= next.Height)
-                    {
-                        break;
-                    }
-                }
-                if (overlap == 0)
-                {
-                    // No row of the new frame continues the image: the content changed in place
-                    // or jumped further than a frame. Appending would leave a gap.
                     break;
                 }
 
-                int new_rows = Math.Min(next.Height - overlap, height_cap - total_height);
+                int new_rows = Math.Min(next.Height - overlap, max_height - total_height);
                 int[] rows = new int[new_rows * next.Width];
                 Array.Copy(next.Pixels, overlap * next.Width, rows, 0, rows.Length);
                 pieces.Add(rows);
                 total_height += new_rows;
-
-                int moved = next.Height - overlap;
-                int per_notch = Math.Max(1, moved / notches);
-                notches = Math.Max(1, Math.Min(max_notches, region.Height / 2 / per_notch));
                 previous = next;
             }
 
@@ -136,92 +110,18 @@ namespace telnevel
         /// <summary>
         /// Number of rows at the top of next that repeat the bottom rows of previous: the largest
         /// such count, 0 when they do not overlap, and next.Height when all of next equals the
-        /// bottom of previous (equal frames). Rows are compared by all their pixels.
-        /// </summary>
-        internal static int FindOverlap(Bitmap previous, Bitmap next)
-        {
-            Frame a = read(previous);
-            Frame b = read(next);
-            if (a.Width != b.Width)
-            {
-                throw new ArgumentException("Frames of different widths cannot overlap.");
-            }
-            return find_overlap(a, b);
-        }
-
-        /// <summary>
-        /// A new bitmap of stitched followed by the rows of next from overlap on. Neither input is
-        /// disposed.
-        /// </summary>
-        internal static Bitmap Append(Bitmap stitched, Bitmap next, int overlap)
-        {
-            Frame a = read(stitched);
-            Frame b = read(next);
-            if (a.Width != b.Width)
-            {
-                throw new ArgumentException("Only bitmaps of the same width can be stitched.");
-            }
-            if (overlap < 0 || overlap > b.Height)
-            {
-                throw new ArgumentOutOfRangeException("overlap");
-            }
-            int[] rows = new int[(b.Height - overlap) * b.Width];
-            Array.Copy(b.Pixels, overlap * b.Width, rows, 0, rows.Length);
-            List<int[]> pieces = new List<int[]>();
-            pieces.Add(a.Pixels);
-            pieces.Add(rows);
-            return build(a.Width, a.Height + b.Height - overlap, pieces);
-        }
-
-        /// <summary>
-        /// Longest prefix of next's rows that is a suffix of previous's rows. The row hashes are
-        /// matched with the Knuth-Morris-Pratt scan (next as the pattern, previous as the text),
-        /// whose end state is the longest hash match; each candidate is then confirmed pixel by
-        /// pixel, and the next shorter candidate comes from the failure function.
+        /// bottom of previous.
         /// </summary>
         private static int find_overlap(Frame previous, Frame next)
         {
-            long[] pattern = next.RowHashes;
-            long[] text = previous.RowHashes;
-            int m = pattern.Length;
-            if (m == 0 || text.Length == 0)
+            for (int count = Math.Min(previous.Height, next.Height); count > 0; count--)
             {
-                return 0;
-            }
-
-            int[] failure = new int[m];
-            int k = 0;
-            for (int i = 1; i < m; i++)
-            {
-                while (k > 0 && pattern[i] != pattern[k])
+                if (rows_equal(previous, previous.Height - count, next, 0, count))
                 {
-                    k = failure[k - 1];
-                }
-                if (pattern[i] == pattern[k])
-                {
-                    k++;
-                }
-                failure[i] = k;
-            }
-
-            int q = 0;
-            for (int i = 0; i < text.Length; i++)
-            {
-                while (q > 0 && (q == m || pattern[q] != text[i]))
-                {
-                    q = failure[q - 1];
-                }
-                if (pattern[q] == text[i])
-                {
-                    q++;
+                    return count;
                 }
             }
-
-            while (q > 0 && !rows_equal(previous, previous.Height - q, next, 0, q))
-            {
-                q = failure[q - 1];
-            }
-            return q;
+            return 0;
         }
 
         private static bool rows_equal(Frame a, int a_row, Frame b, int b_row, int count)
@@ -253,8 +153,7 @@ namespace telnevel
         }
 
         /// <summary>
-        /// Copies the pixels out as 32bpp ARGB (whatever the bitmap's own format) and hashes each
-        /// row with 64-bit FNV-1a over its pixel values.
+        /// Copies the pixels out as 32bpp ARGB, whatever the bitmap's own format.
         /// </summary>
         private static Frame read(Bitmap bitmap)
         {
@@ -262,7 +161,6 @@ namespace telnevel
             frame.Width = bitmap.Width;
             frame.Height = bitmap.Height;
             frame.Pixels = new int[frame.Width * frame.Height];
-            frame.RowHashes = new long[frame.Height];
 
             BitmapData data = bitmap.LockBits(new Rectangle(0, 0, frame.Width, frame.Height),
                 ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
@@ -277,17 +175,6 @@ namespace telnevel
             finally
             {
                 bitmap.UnlockBits(data);
-            }
-
-            for (int y = 0; y < frame.Height; y++)
-            {
-                ulong hash = 14695981039346656037UL;
-                int start = y * frame.Width;
-                for (int x = 0; x < frame.Width; x++)
-                {
-                    hash = unchecked((hash ^ (uint)frame.Pixels[start + x]) * 1099511628211UL);
-                }
-                frame.RowHashes[y] = (long)hash;
             }
             return frame;
         }

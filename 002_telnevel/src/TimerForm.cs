@@ -11,10 +11,8 @@ namespace telnevel
     public class TimerForm : Form
     {
         /// <summary>
-        /// Time the caller waits after the dialog has closed before capturing, so the X server or
-        /// the desktop window manager has unmapped the countdown and the windows below have
-        /// repainted. Under Xvfb the countdown was already gone from a capture taken right after
-        /// the dialog returned, with another program's window below; 300 ms leaves a wide margin.
+        /// Time the caller waits after the dialog has closed before capturing, so that the
+        /// countdown has left the screen and the windows below it have repainted.
         /// </summary>
         private const int settle_milliseconds = 300;
 
@@ -28,7 +26,7 @@ namespace telnevel
         /// </summary>
         public TimerForm(Form owner, int seconds)
         {
-            remaining = Math.Max(0, seconds);
+            remaining = seconds;
 
             FormBorderStyle = FormBorderStyle.None;
             ShowInTaskbar = false;
@@ -42,7 +40,7 @@ namespace telnevel
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer
                 | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
 
-            Font base_font = SystemFonts.MessageBoxFont ?? SystemFonts.DefaultFont;
+            Font base_font = SystemFonts.MessageBoxFont;
             number_font = new Font(base_font.FontFamily, 36F, FontStyle.Bold);
 
             // Sized for the widest number of the count (the first one), plus a margin of half the
@@ -52,7 +50,7 @@ namespace telnevel
             int side = Math.Max(number_size.Width, number_size.Height) + margin * 2;
             ClientSize = new Size(side, number_size.Height + margin * 2);
 
-            Screen screen = owner != null ? Screen.FromControl(owner) : Screen.PrimaryScreen;
+            Screen screen = Screen.FromControl(owner);
             Rectangle area = screen.WorkingArea;
             Location = new Point(area.Left + (area.Width - Width) / 2, area.Top + (area.Height - Height) / 2);
 
@@ -76,11 +74,6 @@ namespace telnevel
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            if (remaining <= 0)
-            {
-                Close();
-                return;
-            }
             timer.Start();
         }
 

@@ -18,8 +18,7 @@ namespace telnevel
         private static TipWindow current;
 
         /// <summary>
-        /// Shows text for about the given time and returns at once. A time of 0 or less closes the
-        /// tip on the next timer tick.
+        /// Shows text for about the given time and returns at once.
         /// </summary>
         public static void Show(string text, int milliseconds)
         {
@@ -29,9 +28,9 @@ namespace telnevel
             }
             current = null;
 
-            TipWindow tip = new TipWindow(text ?? string.Empty);
+            TipWindow tip = new TipWindow(text);
             Timer timer = new Timer();
-            timer.Interval = Math.Max(1, milliseconds);
+            timer.Interval = milliseconds;
             timer.Tick += delegate
             {
                 timer.Stop();
@@ -81,7 +80,7 @@ namespace telnevel
             public TipWindow(string text)
             {
                 this.text = text;
-                text_font = SystemFonts.MessageBoxFont ?? SystemFonts.DefaultFont;
+                text_font = SystemFonts.MessageBoxFont;
 
                 FormBorderStyle = FormBorderStyle.None;
                 ShowInTaskbar = false;
@@ -103,7 +102,7 @@ namespace telnevel
                 Rectangle area = Screen.PrimaryScreen.WorkingArea;
                 // Long texts, such as a full auto-save path, wrap at most of the screen width.
                 int max_text_width = Math.Max(100, area.Width * 4 / 5 - padding_size.Width * 2);
-                Size text_size = TextRenderer.MeasureText(text.Length == 0 ? " " : text, text_font,
+                Size text_size = TextRenderer.MeasureText(text, text_font,
                     new Size(max_text_width, int.MaxValue), format);
                 Size size = new Size(Math.Min(text_size.Width, max_text_width) + padding_size.Width * 2,
                     text_size.Height + padding_size.Height * 2);
