@@ -11,6 +11,7 @@ using NoteHistory = shot::telnevel.NoteHistory;
 using NoteManager = shot::telnevel.NoteManager;
 using NoteRectangle = shot::telnevel.NoteRectangle;
 using NoteEllipse = shot::telnevel.NoteEllipse;
+using NoteColor = shot::telnevel.NoteColor;
 
 namespace telnevel.Tests
 {
@@ -94,6 +95,13 @@ namespace telnevel.Tests
         }
 
         [Fact]
+        public void S2_ColourNamesBelongToTheirValues()
+        {
+            Assert.Equal("MintCream", NoteColor.ToName(Color.FromArgb(245, 255, 250)));
+            Assert.Equal("OliveDrab", NoteColor.ToName(Color.FromArgb(107, 142, 35)));
+        }
+
+        [Fact]
         public void S2_HoverAndClickSnapToTheWindowUnderTheCursor()
         {
             using (var window = System.Diagnostics.Process.Start("xmessage", "-geometry 300x200+400+300 snap"))
@@ -134,6 +142,13 @@ namespace telnevel.Tests
                 NoteManager.ActivityNote = rectangle;
                 overlay.Key(Keys.Delete);
                 Assert.Same(NoteManager.Selection, NoteManager.GetNoteObject(new Point(100, 140)));
+
+                // Equal zoom (Shift) goes on when a corner drag passes a zero width.
+                overlay.Tool("btnRectangle");
+                overlay.Drag(new Point(100, 100), new Point(200, 180));
+                NoteManager.ActivityNote.EqualZoom = true;
+                overlay.Drag(new Point(100, 100), new Point(300, 100));
+                Assert.Equal(new Rectangle(200, 100, 100, 80), NoteManager.ActivityNote.Bounds);
             }
         }
 

@@ -242,8 +242,9 @@ namespace telnevel.Tests
 
                 PostTo(port);
                 TelemetryClient.Flush(10000);
-                Assert.True(Wait(() => !File.Exists(Queue)));
-                Assert.Equal(Enumerable.Repeat(20, 25), batches);
+                // The queue file is briefly missing while it is replaced; the .tmp is then there.
+                Assert.True(Wait(() => !File.Exists(Queue) && !File.Exists(Queue + ".tmp")));
+                lock (batches) Assert.Equal(Enumerable.Repeat(20, 25), batches);
             });
         }
 

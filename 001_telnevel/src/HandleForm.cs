@@ -62,6 +62,7 @@ namespace telnevel
 		{
 			HotKey.UnregisterHotKey(base.Handle, 1001);
 			HotKey.UnregisterHotKey(base.Handle, 1002);
+			HotKey.UnregisterHotKey(base.Handle, 1003);
 		}
 
 		protected override void WndProc(ref Message m)

@@ -76,8 +76,10 @@ namespace telnevel
                 this.m_PathList[this.m_PathList.Count - 1].AddLine(this.m_Begin, App.MousePositionClient);
               
                 // The bounds are grown before the translate below, so the new stroke is measured
-                // while it is still in client coordinates.
-                for (int i = 0; i < this.m_PathList.Count; i++)
+                // while it is still in client coordinates; earlier strokes, already in note-local
+                // space, lie inside the bounds.
+                Point origin = this.Location;
+                for (int i = this.m_PathList.Count - 1; i < this.m_PathList.Count; i++)
                 {
                     Rectangle path_bound = Rectangle.Round(this.m_PathList[i].GetBounds());
                     this.Bounds = Rectangle.FromLTRB(
@@ -93,6 +95,13 @@ namespace telnevel
                 // when their own strokes ended.
                 mat.Translate(-this.X, -this.Y);
                 this.m_PathList[this.m_PathList.Count - 1].Transform(mat);
+                mat.Dispose();
+                // Earlier paths follow the origin when the new stroke moved it.
+                using (Matrix shift = new Matrix())
+                {
+                    shift.Translate(origin.X - this.X, origin.Y - this.Y);
+                    for (int i = 0; i < this.m_PathList.Count - 1; i++) this.m_PathList[i].Transform(shift);
+                }
 
                 this.m_NeedRefresh = true;
 
@@ -217,11 +226,13 @@ namespace telnevel
         {
             double ret = Double.MaxValue;
             PointF closest;
-            // Only consecutive point pairs are measured; a path with fewer than two points returns
-            // Double.MaxValue.
+            // Consecutive point pairs are measured, and a closed path also from its last point back
+            // to its first; a path with fewer than two points returns Double.MaxValue.
             for (int i = 0; i < path.PointCount - 1; i++)
             {
                 ret = Math.Min(ret, PointToLine(p, path.PathPoints[i], path.PathPoints[i + 1],out closest));
+                if (i == path.PointCount - 2 && (path.PathTypes[i + 1] & (byte)PathPointType.CloseSubpath) != 0)
+                    ret = Math.Min(ret, PointToLine(p, path.PathPoints[i + 1], path.PathPoints[0], out closest));
                
             }
             return ret;

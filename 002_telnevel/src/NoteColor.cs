@@ -81,10 +81,10 @@ namespace telnevel
             m_ColorDictionary.Add(Color.FromArgb(32, 178, 170), new ColorName("LightSeaGreen", "浅海洋绿"));
             m_ColorDictionary.Add(Color.FromArgb(64, 224, 208), new ColorName("Turquoise", "绿宝石"));
             m_ColorDictionary.Add(Color.FromArgb(127, 255, 170), new ColorName("Aquamarine", "绿玉/碧绿色"));
-            m_ColorDictionary.Add(Color.FromArgb(0, 250, 154), new ColorName("MediumAquamarine", "适中的碧绿色"));
-            m_ColorDictionary.Add(Color.FromArgb(245, 255, 250), new ColorName("MediumSpringGreen", "适中的春天的绿色"));
-            m_ColorDictionary.Add(Color.FromArgb(0, 255, 127), new ColorName("MintCream", "薄荷奶油"));
-            m_ColorDictionary.Add(Color.FromArgb(60, 179, 113), new ColorName("SpringGreen", "春天的绿色"));
+            m_ColorDictionary.Add(Color.FromArgb(0, 250, 154), new ColorName("MediumSpringGreen", "适中的春天的绿色"));
+            m_ColorDictionary.Add(Color.FromArgb(245, 255, 250), new ColorName("MintCream", "薄荷奶油"));
+            m_ColorDictionary.Add(Color.FromArgb(0, 255, 127), new ColorName("SpringGreen", "春天的绿色"));
+            m_ColorDictionary.Add(Color.FromArgb(60, 179, 113), new ColorName("MediumSeaGreen", "适中的海洋绿"));
             m_ColorDictionary.Add(Color.FromArgb(46, 139, 87), new ColorName("SeaGreen", "海洋绿"));
             m_ColorDictionary.Add(Color.FromArgb(240, 255, 240), new ColorName("Honeydew", "蜂蜜"));
             m_ColorDictionary.Add(Color.FromArgb(144, 238, 144), new ColorName("LightGreen", "淡绿色"));
@@ -98,8 +98,8 @@ namespace telnevel
             m_ColorDictionary.Add(Color.FromArgb(127, 255, 0), new ColorName("Chartreuse", "查特酒绿"));
             m_ColorDictionary.Add(Color.FromArgb(124, 252, 0), new ColorName("LawnGreen", "草坪绿"));
             m_ColorDictionary.Add(Color.FromArgb(173, 255, 47), new ColorName("GreenYellow", "绿黄色"));
-            m_ColorDictionary.Add(Color.FromArgb(85, 107, 47), new ColorName("OliveDrab", "橄榄土褐色"));
-            m_ColorDictionary.Add(Color.FromArgb(107, 142, 35), new ColorName("Beige", "米色(浅褐色)"));
+            m_ColorDictionary.Add(Color.FromArgb(85, 107, 47), new ColorName("DarkOliveGreen", "暗橄榄绿"));
+            m_ColorDictionary.Add(Color.FromArgb(107, 142, 35), new ColorName("OliveDrab", "橄榄土褐色"));
             m_ColorDictionary.Add(Color.FromArgb(250, 250, 210), new ColorName("LightGoldenrodYellow", "浅秋麒麟黄"));
             m_ColorDictionary.Add(Color.FromArgb(255, 255, 240), new ColorName("Ivory", "象牙"));
             m_ColorDictionary.Add(Color.FromArgb(255, 255, 224), new ColorName("LightYellow", "浅黄色"));

@@ -638,7 +638,7 @@ namespace telnevel
 				case "btnRedo":
 					OnButtonRedoClick(e);
 					break;
-				// Save is raised only from here; btnSave has no Click handler.
+				// Save and exit are raised only from here; their Click handlers are empty.
 				case "btnSave":
 					OnButtonSaveClick(e);
 					break;
@@ -875,11 +875,6 @@ namespace telnevel
 		}
 		private void btnExit_Click(object sender, EventArgs e)
 		{
-			var handler = Events[EventButtonExitClick] as EventHandler;
-			if (handler != null)
-			{
-				handler(this, e);
-			}
 		}
 
 		private void btnSave_Click(object sender, EventArgs e)

@@ -337,7 +337,7 @@ namespace telnevel
             // none on a bitmap made in memory, and the image goes out without them there.
             try
             {
-                bmp.SetPropertyItem(NewStringProperty((int)ExifIds.DateTimeOriginal, DateTime.Now.ToString("yyyy:MM:dd hh:mm:ss")));
+                bmp.SetPropertyItem(NewStringProperty((int)ExifIds.DateTimeOriginal, DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss")));
                 bmp.SetPropertyItem(NewStringProperty((int)ExifIds.Software, "www.telnevel.example"));
             }
             catch (NotSupportedException)
@@ -794,7 +794,8 @@ namespace telnevel
                 ep.Param[0] = ep1;
                 MemoryStream ms = new MemoryStream();
                 ctx.Response.StatusCode = (int)HttpStatusCode.OK;
-                GetLastImage().Save(ms, GetCodecInfo("image/png"), ep);
+                using (Bitmap image = GetLastImage()) image.Save(ms, GetCodecInfo("image/png"), ep);
+                ep.Dispose();
                 buffer = ms.ToArray();
                 ms.Close();
                 ctx.Response.Headers.Add("Content-Type: image/png");
@@ -977,7 +978,7 @@ namespace telnevel
 
         private void saveToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Save(GetLastImage());
+            Save(NoteManager.Selection.IsEmpty ? null : GetLastImage());
         }
 
         private void noteContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
@@ -997,9 +998,9 @@ namespace telnevel
 
         private void NoteForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (AppSetting.AutoSaveEnable)
+            if (AppSetting.RemenberRegionEnable && !NoteManager.Selection.IsEmpty)
             {
-                // Written under the same keys that Init reads.
+                // Written under the same keys and setting that Init reads.
                 IniFile.WriteValue("Selection", "X", NoteManager.Selection.X.ToString());
                 IniFile.WriteValue("Selection", "Y", NoteManager.Selection.Y.ToString());
                 IniFile.WriteValue("Selection", "Width", NoteManager.Selection.Width.ToString());
@@ -1142,7 +1143,7 @@ namespace telnevel
                             p1.DashOffset = dashOffset;
                             // Width and height minus one keep the right and bottom edges inside
                             // the selection, because DrawRectangle covers one extra pixel.
-                            e.Graphics.DrawRectangle(p1, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
+                            g.DrawRectangle(p1, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
                         }
 
                         using (var p1 = new Pen(Color.Black, penWidth))
@@ -1152,7 +1153,7 @@ namespace telnevel
                             // The black dashes are shifted by one dash length to fill the gaps
                             // between the white ones.
                             p1.DashOffset = dashOffset - dashLength;
-                            e.Graphics.DrawRectangle(p1, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
+                            g.DrawRectangle(p1, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
                         }
                     }
                     // While the rotate grip is dragged, the angle text is drawn in App.AngleRect,
@@ -1461,12 +1462,16 @@ namespace telnevel
                         Region oldRegion = new Region(startRegion);
                         oldRegion.Transform(oldMatrix);
                         Invalidate(oldRegion);
+                        oldMatrix.Dispose();
+                        oldRegion.Dispose();
 
                         Matrix newMatrix = new Matrix();
                         newMatrix.RotateAt(NoteManager.ActivityNote.Rotation, NoteManager.ActivityNote.Center);
                         Region newRegion = new Region(endReion);
                         newRegion.Transform(newMatrix);
                         Invalidate(newRegion);
+                        newMatrix.Dispose();
+                        newRegion.Dispose();
                     }
                     else
                     {

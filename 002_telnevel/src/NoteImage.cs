@@ -23,8 +23,8 @@ namespace telnevel
             int bmpwidth = Math.Min(m_img.Width, 200);
             int bmpheight =(int) (bmpwidth * rate);
             this.Bounds = new Rectangle(
-                Width / 2 - m_img.Width / 2,
-                Height / 2 - m_img.Height / 2,
+                Width / 2 - bmpwidth / 2,
+                Height / 2 - bmpheight / 2,
                 bmpwidth,
                 bmpheight);
         }

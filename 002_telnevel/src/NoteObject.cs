@@ -334,6 +334,8 @@ namespace telnevel
                 {
                     NoteHistory.Add(new NoteStep<Color>(this, NoteStepType.ForeColor, m_Color));
                     m_Color = value;
+                    m_Pen.Dispose();
+                    m_ShadowPen.Dispose();
                     // Both pens are rebuilt. The shadow is translucent black (alpha 32) and 6
                     // wider than the pen, so it shows as a 3-pixel halo on each side.
                     m_Pen = new Pen(m_Color, m_PenWidth);
@@ -415,13 +417,15 @@ namespace telnevel
             // rotated about the rounded centre, the same way CalcGripPath rotates its grips.
             if (AbsRotation > 0.001)
             {
-                Region region = new Region(this.Bounds);
-                using (Matrix matrix = new Matrix())
+                using (Region region = new Region(this.Bounds))
                 {
-                    matrix.RotateAt(Rotation, Point.Round(this.Center));
-                    region.Transform(matrix);
+                    using (Matrix matrix = new Matrix())
+                    {
+                        matrix.RotateAt(Rotation, Point.Round(this.Center));
+                        region.Transform(matrix);
+                    }
+                    if (region.IsVisible(point)) return true;
                 }
-                if (region.IsVisible(point)) return true;
             }
             else
             {
@@ -447,7 +451,7 @@ namespace telnevel
         protected bool m_ResizeEnable = true;
 
         protected Pen m_Pen = new Pen(Color.Red);
-        protected Pen m_ShadowPen = Pens.White;
+        protected Pen m_ShadowPen = new Pen(Color.White);
 
         private float m_PenWidth = 3;
 
@@ -460,6 +464,8 @@ namespace telnevel
                 {
                     NoteHistory.Add(new NoteStep<float>(this, NoteStepType.PenWidthFloat, m_PenWidth));
                     m_PenWidth = value;
+                    m_Pen.Dispose();
+                    m_ShadowPen.Dispose();
                     m_Pen = new Pen(m_Color, m_PenWidth);
                     m_ShadowPen = new Pen(Color.FromArgb(32, 0, 0, 0), m_PenWidth + 6);
                     m_NeedRefresh = true;
@@ -524,6 +530,7 @@ namespace telnevel
         protected int m_TempGripInflateNone = -1;
         protected int m_TempGripInflateBorder = -1;
         protected float m_TempRotation = 0;
+        protected float m_TempRotationBorder = 0;
         #endregion
 
         /// <summary>
@@ -565,7 +572,7 @@ namespace telnevel
         {
             int gripInflate = GetGripInflate();
 
-            if (border && Bounds == m_TempGripPathBoundBorder && Rotation == m_TempRotation && gripInflate == m_TempGripInflateBorder)
+            if (border && Bounds == m_TempGripPathBoundBorder && Rotation == m_TempRotationBorder && gripInflate == m_TempGripInflateBorder)
             {
                 return m_TempGripPathBorder;
             }
@@ -638,13 +645,16 @@ namespace telnevel
 
             if (border)
             {
+                foreach (GraphicsPath old in m_TempGripPathBorder.Values) old.Dispose();
                 m_TempGripPathBorder = gripPath;
                 m_TempGripPathBoundBorder = this.Bounds;
                 m_TempGripInflateBorder = gripInflate;
+                m_TempRotationBorder = Rotation;
                 return m_TempGripPathBorder;
             }
             else
             {
+                foreach (GraphicsPath old in m_TempGripPathNone.Values) old.Dispose();
                 m_TempGripPathNone = gripPath;
                 m_TempGripPathBoundNone = this.Bounds;
                 m_TempGripInflateNone = gripInflate;
@@ -846,10 +856,10 @@ namespace telnevel
                             break;
                         case NoteGrip.TopLeft:
                             // The proportion comes from the current Bounds, not the snapshot, and
-                            // uses integer arithmetic, so it truncates and needs a non-zero
-                            // Bounds.Width. For example, with Bounds (100,100,200,100) and the
-                            // mouse at X 120, Y becomes 20*100/200+100 = 110.
-                            if (EqualZoom) rotatedMouseDownPoint.Y = (rotatedMouseDownPoint.X - Bounds.X) * Bounds.Height / Bounds.Width + Bounds.Y;
+                            // uses integer arithmetic, so it truncates and is skipped while
+                            // Bounds.Width is zero. For example, with Bounds (100,100,200,100)
+                            // and the mouse at X 120, Y becomes 20*100/200+100 = 110.
+                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (rotatedMouseDownPoint.X - Bounds.X) * Bounds.Height / Bounds.Width + Bounds.Y;
                             if (CenterZoom) r = FromLTRB(rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y,
                                 m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMouseDownPoint.X), m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMouseDownPoint.Y));
                             else r = FromLTRB(rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
@@ -857,21 +867,21 @@ namespace telnevel
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.TopRight:
-                            if (EqualZoom) rotatedMouseDownPoint.Y = (Bounds.Right - rotatedMouseDownPoint.X) * Bounds.Height / Bounds.Width + Bounds.Top;
+                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (Bounds.Right - rotatedMouseDownPoint.X) * Bounds.Height / Bounds.Width + Bounds.Top;
                             if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X - (rotatedMouseDownPoint.X - m_MouseDownBounds.Right), rotatedMouseDownPoint.Y,
                                 rotatedMouseDownPoint.X, m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMouseDownPoint.Y));
                             else Bounds = FromLTRB(m_MouseDownBounds.X, rotatedMouseDownPoint.Y, rotatedMouseDownPoint.X, m_MouseDownBounds.Bottom);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.BottomLeft:
-                            if (EqualZoom) rotatedMouseDownPoint.Y = (Bounds.Left - rotatedMouseDownPoint.X) * Bounds.Height / Bounds.Width + Bounds.Bottom;
+                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (Bounds.Left - rotatedMouseDownPoint.X) * Bounds.Height / Bounds.Width + Bounds.Bottom;
                             if (CenterZoom) Bounds = FromLTRB(rotatedMouseDownPoint.X, m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMouseDownPoint.Y),
                                 m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMouseDownPoint.X), rotatedMouseDownPoint.Y);
                             else Bounds = FromLTRB(rotatedMouseDownPoint.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, rotatedMouseDownPoint.Y);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.BottomRight:
-                            if (EqualZoom) rotatedMouseDownPoint.Y = (rotatedMouseDownPoint.X - Bounds.Right) * Bounds.Height / Bounds.Width + Bounds.Bottom;
+                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (rotatedMouseDownPoint.X - Bounds.Right) * Bounds.Height / Bounds.Width + Bounds.Bottom;
                             if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X + (m_MouseDownBounds.Right - rotatedMouseDownPoint.X), m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMouseDownPoint.Y),
                                 rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y);
                             else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y);
