@@ -24,7 +24,7 @@ namespace telnevel
         public String http_method;
         public String http_url;
         public String http_protocol_versionstring;
-        public Hashtable httpHeaders = new Hashtable();
+        public Hashtable httpHeaders = new Hashtable(StringComparer.OrdinalIgnoreCase);
         public Hashtable outputHeaders = new Hashtable();
 
         private const int BUF_SIZE = 4096;
@@ -174,7 +174,7 @@ namespace telnevel
             Console.WriteLine("get post data start");
             int content_len = 0;
             MemoryStream ms = new MemoryStream();
-            // Hashtable keys compare case-sensitively, so only this exact spelling is found.
+            // Header names compare ignoring case, so any spelling of Content-Length is found.
             if (httpHeaders.ContainsKey("Content-Length"))
             {
                 // A non-numeric value throws and drops the request. A negative length reads no

@@ -132,12 +132,18 @@ namespace telnevel
                 aPen.EndCap = LineCap.Custom;//自编写箭头口径开关
                 // Custom cap coordinates are in pen-width units: this triangle is 4 wide and 5
                 // long, so a 3 px pen gives a 12×15 px head.
-                GraphicsPath CapPath = new GraphicsPath();
-                CapPath.AddLine(new Point(0, -1), new Point(2, -1));
-                CapPath.AddLine(new Point(2, -1), new Point(0, 4));
-                CapPath.AddLine(new Point(0, 4), new Point(-2, -1));
-                CapPath.CloseFigure();
-                aPen.CustomEndCap = new CustomLineCap(CapPath, null);
+                // The pen keeps its own copy of the cap, so the path and cap are disposed here.
+                using (GraphicsPath CapPath = new GraphicsPath())
+                {
+                    CapPath.AddLine(new Point(0, -1), new Point(2, -1));
+                    CapPath.AddLine(new Point(2, -1), new Point(0, 4));
+                    CapPath.AddLine(new Point(0, 4), new Point(-2, -1));
+                    CapPath.CloseFigure();
+                    using (CustomLineCap cap = new CustomLineCap(CapPath, null))
+                    {
+                        aPen.CustomEndCap = cap;
+                    }
+                }
                 #endregion
 
                 #region 笔画

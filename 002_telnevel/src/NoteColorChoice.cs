@@ -138,6 +138,10 @@ namespace telnevel
             {
                 this.components.Dispose();
             }
+            if (disposing)
+            {
+                sf.Dispose();
+            }
             base.Dispose(disposing);
         }
 

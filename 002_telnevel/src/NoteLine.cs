@@ -205,6 +205,9 @@ namespace telnevel
 
             if (border)
             {
+                // The replaced paths are no longer handed out, so they are disposed here.
+                foreach (GraphicsPath oldPath in m_TempGripPathBorder.Values)
+                    oldPath.Dispose();
                 m_TempGripPathBorder = m_TempGripPath;
                 m_TempGripPathBoundBorder = Bounds;
                 m_TempGripInflateBorder = inf;
@@ -212,6 +215,9 @@ namespace telnevel
             }
             else
             {
+                // The replaced paths are no longer handed out, so they are disposed here.
+                foreach (GraphicsPath oldPath in m_TempGripPathNone.Values)
+                    oldPath.Dispose();
                 m_TempGripPathNone = m_TempGripPath;
                 m_TempGripPathBoundNone = Bounds;
                 m_TempGripInflateNone = inf;

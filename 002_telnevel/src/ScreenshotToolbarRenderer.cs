@@ -32,6 +32,8 @@ namespace telnevel
                 backgroundTile.Width,
                 Math.Min(32, backgroundTile.Height));
 
+            // Each read decodes a new bitmap, so it is disposed after the paint.
+            using (backgroundTile)
             using (TextureBrush backgroundBrush = new TextureBrush(backgroundTile, WrapMode.Tile, sourceBounds))
             using (Pen borderPen = new Pen(BorderColor, Scale(e.Graphics, 1)))
             {

@@ -537,8 +537,10 @@ namespace telnevel
 
         private void btnAdvSetting_Click(object sender, EventArgs e)
         {
-            AdvSetting dlg = new AdvSetting();
-            dlg.ShowDialog();
+            using (AdvSetting dlg = new AdvSetting())
+            {
+                dlg.ShowDialog();
+            }
         }
 	}
 }

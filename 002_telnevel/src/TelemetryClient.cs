@@ -392,10 +392,14 @@ namespace telnevel
                     return false;
                 }
 
-                int removeCount = Math.Min(jsonEvents.Length, PendingEvents.Count);
-                for (int i = 0; i < removeCount; i++)
+                // Track may have dropped some sent events from the front meanwhile, so only the
+                // sent events still at the front are removed, never newer unsent ones.
+                for (int i = 0; i < jsonEvents.Length; i++)
                 {
-                    PendingEvents.Dequeue();
+                    if (PendingEvents.Count > 0 && ReferenceEquals(PendingEvents.Peek(), jsonEvents[i]))
+                    {
+                        PendingEvents.Dequeue();
+                    }
                 }
 
                 PersistQueue();

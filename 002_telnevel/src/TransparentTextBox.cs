@@ -244,8 +244,10 @@ namespace telnevel
                 m_CaretTimer = new Timer();
                 m_CaretTimer.Tick += CaretTimer_Tick;
             }
-            // The interval follows the system caret blink time but never drops below 100 ms.
-            m_CaretTimer.Interval = Math.Max(100, (int)NativeMethods.GetCaretBlinkTime());
+            // The interval follows the system caret blink time but never drops below 100 ms. The
+            // infinite value (blinking off, 0xFFFFFFFF) is capped at int.MaxValue, so the caret
+            // stays shown.
+            m_CaretTimer.Interval = (int)Math.Min(int.MaxValue, Math.Max(100u, NativeMethods.GetCaretBlinkTime()));
             m_CaretTimer.Start();
             InvalidateImage();
         }
