@@ -249,6 +249,7 @@ namespace telnevel
             #region 切换四个结点
             if (border)
             {
+                foreach (GraphicsPath oldPath in m_TempGripPathBorder.Values) oldPath.Dispose();
                 m_TempGripPathBorder = aTempGripboard;
                 m_TempGripPathBoundBorder = Bounds;
                 m_TempGripInflateBorder = inflate;
@@ -256,6 +257,7 @@ namespace telnevel
             }
             else
             {
+                foreach (GraphicsPath oldPath in m_TempGripPathNone.Values) oldPath.Dispose();
                 m_TempGripPathNone = aTempGripboard;
                 m_TempGripPathBoundNone = Bounds;
                 m_TempGripInflateNone = inflate;
