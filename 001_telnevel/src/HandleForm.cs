@@ -25,7 +25,7 @@ namespace telnevel
 			HotKey.RegisterHotKey(base.Handle, 1001, HotKey.KeyModifiers.None, Keys.Snapshot);
 			HotKey.RegisterHotKey(base.Handle, 1002, HotKey.KeyModifiers.None, Keys.Snapshot);
 			// A missing or empty HotKeyName entry falls back to Ctrl+D.
-			ShortcutKey defaultHotKey = ShortcutKey.FromString(IniFile.ReadStringValue("Data", "HotKeyName", "Ctrl+D"));
+			ShortcutKey screenshotHotKey = ShortcutKey.FromString(IniFile.ReadStringValue("Data", "HotKeyName", "Ctrl+D"));
 			bool hotKeyEnable = IniFile.ReadBoolValue("Switch", "HotKeyEnable", true);
 			if (hotKeyEnable)
 			{
@@ -33,24 +33,24 @@ namespace telnevel
 				{
 					// Builds the modifier mask RegisterHotKey takes; for example "Ctrl+Shift+S"
 					// gives Ctrl | Shift = 6 with the key S.
-					HotKey.KeyModifiers modifires = HotKey.KeyModifiers.None;
-					if (defaultHotKey.Ctrl)
+					HotKey.KeyModifiers modifiers = HotKey.KeyModifiers.None;
+					if (screenshotHotKey.Ctrl)
 					{
-						modifires |= HotKey.KeyModifiers.Ctrl;
+						modifiers |= HotKey.KeyModifiers.Ctrl;
 					}
-					if (defaultHotKey.Alt)
+					if (screenshotHotKey.Alt)
 					{
-						modifires |= HotKey.KeyModifiers.Alt;
+						modifiers |= HotKey.KeyModifiers.Alt;
 					}
-					if (defaultHotKey.Shift)
+					if (screenshotHotKey.Shift)
 					{
-						modifires |= HotKey.KeyModifiers.Shift;
+						modifiers |= HotKey.KeyModifiers.Shift;
 					}
-					if (defaultHotKey.Win)
+					if (screenshotHotKey.Win)
 					{
-						modifires |= HotKey.KeyModifiers.WindowsKey;
+						modifiers |= HotKey.KeyModifiers.WindowsKey;
 					}
-					HotKey.RegisterHotKey(base.Handle,1003, modifires, defaultHotKey.Alphabel);
+					HotKey.RegisterHotKey(base.Handle,1003, modifiers, screenshotHotKey.Alphabel);
 				}
 				catch
 				{
@@ -72,8 +72,8 @@ namespace telnevel
 			// the flag.
 			if (m.Msg == 786)
 			{
-				int fsModifiers = (int)m.WParam;
-				switch (fsModifiers)
+				int hotKeyId = (int)m.WParam;
+				switch (hotKeyId)
 				{
 				case 1001:
 				{
@@ -173,8 +173,8 @@ namespace telnevel
 				this.Alt = alt;
 				this.Shift = shift;
 				this.Win = win;
-				KeysConverter tutu = new KeysConverter();
-				this.Alphabel = (Keys)tutu.ConvertFromString(alphabel);
+				KeysConverter keysConverter = new KeysConverter();
+				this.Alphabel = (Keys)keysConverter.ConvertFromString(alphabel);
 			}
 
 			public ShortcutKey(telnevel.HandleForm.ShortcutKey other)
@@ -188,8 +188,8 @@ namespace telnevel
 
 			public static Keys StrToKeys(string str)
 			{
-				KeysConverter tutu = new KeysConverter();
-				return (Keys)tutu.ConvertFromString(str);
+				KeysConverter keysConverter = new KeysConverter();
+				return (Keys)keysConverter.ConvertFromString(str);
 			}
 
 			/// <summary>
@@ -220,8 +220,8 @@ namespace telnevel
 					}
 					else if (x.Length > 0)
 					{
-						KeysConverter tutu = new KeysConverter();
-						ret.Alphabel = (Keys)tutu.ConvertFromString(x);
+						KeysConverter keysConverter = new KeysConverter();
+						ret.Alphabel = (Keys)keysConverter.ConvertFromString(x);
 					}
 				}
 				return ret;

@@ -81,7 +81,7 @@ namespace telnevel
 			// Values longer than the 254 characters the buffer holds are cut off. A missing key
 			// yields "" because the default passed is empty.
 			StringBuilder temp = new StringBuilder(255);
-			int i = GetPrivateProfileString(Section, Key, "", temp, 255, path);
+			GetPrivateProfileString(Section, Key, "", temp, 255, path);
 			return temp.ToString();
 		}
 

@@ -42,12 +42,12 @@ static class Program
 	{
 		Application.EnableVisualStyles();
 		Application.SetCompatibleTextRenderingDefault(false);
-		using (var handler_event = new EventWaitHandle(false, EventResetMode.AutoReset, stop_event_name))
+		using (var stop_event = new EventWaitHandle(false, EventResetMode.AutoReset, stop_event_name))
 		{
 			var form = new telnevel.HandleForm();
 			// Runs on a pool thread, so Close is marshalled to the UI thread. The catch covers the
 			// form going away between the check and BeginInvoke. Fires once, with no timeout.
-			var stop_handler = ThreadPool.RegisterWaitForSingleObject(handler_event, (object state, bool timeout) =>
+			var stop_handler = ThreadPool.RegisterWaitForSingleObject(stop_event, (object state, bool timeout) =>
 			{
 				try
 				{
@@ -59,7 +59,7 @@ static class Program
 				catch
 				{
 				}
-			}, null, -1, true);
+			}, null, Timeout.Infinite, true);
 
 			try
 			{
@@ -88,9 +88,9 @@ static class Program
 		try
 		{
 			// With no running copy the event does not exist, and nothing happens.
-			using (var handler = EventWaitHandle.OpenExisting(stop_event_name))
+			using (var stop_event = EventWaitHandle.OpenExisting(stop_event_name))
 			{
-				handler.Set();
+				stop_event.Set();
 			}
 		}
 		catch (WaitHandleCannotBeOpenedException)
