@@ -117,31 +117,31 @@ namespace telnevel
         public override void Paint(Graphics g)
         {
             g.SmoothingMode = SmoothingMode.AntiAlias;
-            TextureBrush MaskBrush = null;
+            TextureBrush maskBrush = null;
             // Fully transparent black is the eraser marker: the line is painted with the mask
             // brush instead of a color.
             if (Color == Color.FromArgb(0, 0, 0, 0))
             {
-                MaskBrush = App.MaskBrush(this.RenderPenSize);
+                maskBrush = App.MaskBrush(this.RenderPenSize);
             }
 
-            using (Pen aPen = (Color == Color.FromArgb(0, 0, 0, 0)) ? new Pen(MaskBrush, this.RenderPenWidth) : new Pen(this.Color, this.RenderPenWidth))
+            using (Pen pen = (Color == Color.FromArgb(0, 0, 0, 0)) ? new Pen(maskBrush, this.RenderPenWidth) : new Pen(this.Color, this.RenderPenWidth))
             {
                 #region 在箭头中点口径自定义  分1
-                aPen.EndCap = LineCap.ArrowAnchor;//箭头口径大小
-                aPen.EndCap = LineCap.Custom;//自编写箭头口径开关
+                pen.EndCap = LineCap.ArrowAnchor;//箭头口径大小
+                pen.EndCap = LineCap.Custom;//自编写箭头口径开关
                 // Custom cap coordinates are in pen-width units: this triangle is 4 wide and 5
                 // long, so a 3 px pen gives a 12×15 px head.
                 // The pen keeps its own copy of the cap, so the path and cap are disposed here.
-                using (GraphicsPath CapPath = new GraphicsPath())
+                using (GraphicsPath capPath = new GraphicsPath())
                 {
-                    CapPath.AddLine(new Point(0, -1), new Point(2, -1));
-                    CapPath.AddLine(new Point(2, -1), new Point(0, 4));
-                    CapPath.AddLine(new Point(0, 4), new Point(-2, -1));
-                    CapPath.CloseFigure();
-                    using (CustomLineCap cap = new CustomLineCap(CapPath, null))
+                    capPath.AddLine(new Point(0, -1), new Point(2, -1));
+                    capPath.AddLine(new Point(2, -1), new Point(0, 4));
+                    capPath.AddLine(new Point(0, 4), new Point(-2, -1));
+                    capPath.CloseFigure();
+                    using (CustomLineCap cap = new CustomLineCap(capPath, null))
                     {
-                        aPen.CustomEndCap = cap;
+                        pen.CustomEndCap = cap;
                     }
                 }
                 #endregion
@@ -149,10 +149,10 @@ namespace telnevel
                 #region 笔画
                 //除去橡皮擦
                 if (this.MouseDownBounds.Size.IsEmpty && this.IsMouseDown)
-                    g.DrawLine(aPen, m_Begin.X, m_Begin.Y, m_End.X, m_End.Y);
+                    g.DrawLine(pen, m_Begin.X, m_Begin.Y, m_End.X, m_End.Y);
                 //除去橡皮擦
                 else
-                    g.DrawLine(aPen, m_Begin.X, m_Begin.Y, m_End.X, m_End.Y);
+                    g.DrawLine(pen, m_Begin.X, m_Begin.Y, m_End.X, m_End.Y);
                 #endregion
             }
         }
@@ -220,37 +220,32 @@ namespace telnevel
             #endregion
 
             #region 置集
-            Dictionary<NoteGrip, GraphicsPath> aTempGripboard = new Dictionary<NoteGrip, GraphicsPath>(16);
-            aTempGripboard.Clear();
-
-            Rectangle aBound = this.Bounds;
-            const int aInt = 1;
-            Dictionary<NoteGrip, Region> aRegionCollect = new Dictionary<NoteGrip, Region>(8);
-            aRegionCollect.Clear();
+            Dictionary<NoteGrip, GraphicsPath> gripPath = new Dictionary<NoteGrip, GraphicsPath>(16);
+            const int size = 1;
             #endregion
 
             #region 记录膨胀后的4个结点坐标
-            GraphicsPath aGp1 = new GraphicsPath();
+            GraphicsPath pathBegin = new GraphicsPath();
             // The Begin and End grips are 1×1 squares at each end, grown by the grip inflate.
-            aGp1.AddRectangle(InflateRect(m_Begin.X, m_Begin.Y, aInt, aInt, inflate));
-            GraphicsPath aGp2 = new GraphicsPath();
-            aGp2.AddRectangle(InflateRect(m_End.X, m_End.Y, aInt, aInt, inflate));
-            GraphicsPath aGp3 = new GraphicsPath();
+            pathBegin.AddRectangle(InflateRect(m_Begin.X, m_Begin.Y, size, size, inflate));
+            GraphicsPath pathEnd = new GraphicsPath();
+            pathEnd.AddRectangle(InflateRect(m_End.X, m_End.Y, size, size, inflate));
+            GraphicsPath pathIn = new GraphicsPath();
             // The In grip, used for moving the whole arrow, covers the entire bounding box plus
             // the inflate.
-            aGp3.AddRectangle(InflateRect(Math.Min(m_Begin.X, m_End.X), Math.Min(m_Begin.Y, m_End.Y),
+            pathIn.AddRectangle(InflateRect(Math.Min(m_Begin.X, m_End.X), Math.Min(m_Begin.Y, m_End.Y),
                 Math.Abs(m_End.X - m_Begin.X), Math.Abs(m_End.Y - m_Begin.Y), inflate));
 
-            aTempGripboard.Add(NoteGrip.Begin, aGp1);
-            aTempGripboard.Add(NoteGrip.End, aGp2);
-            aTempGripboard.Add(NoteGrip.In, aGp3);
+            gripPath.Add(NoteGrip.Begin, pathBegin);
+            gripPath.Add(NoteGrip.End, pathEnd);
+            gripPath.Add(NoteGrip.In, pathIn);
             #endregion
 
             #region 切换四个结点
             if (border)
             {
                 foreach (GraphicsPath oldPath in m_TempGripPathBorder.Values) oldPath.Dispose();
-                m_TempGripPathBorder = aTempGripboard;
+                m_TempGripPathBorder = gripPath;
                 m_TempGripPathBoundBorder = Bounds;
                 m_TempGripInflateBorder = inflate;
                 return m_TempGripPathBorder;
@@ -258,7 +253,7 @@ namespace telnevel
             else
             {
                 foreach (GraphicsPath oldPath in m_TempGripPathNone.Values) oldPath.Dispose();
-                m_TempGripPathNone = aTempGripboard;
+                m_TempGripPathNone = gripPath;
                 m_TempGripPathBoundNone = Bounds;
                 m_TempGripInflateNone = inflate;
                 return m_TempGripPathNone;

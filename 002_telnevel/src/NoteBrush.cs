@@ -90,7 +90,6 @@ namespace telnevel
                 }
 
                 Matrix mat = new Matrix();
-                RectangleF bound = this.m_PathList[this.m_PathList.Count - 1].GetBounds();
                 // Only the newest path is moved into note-local space; earlier ones were moved
                 // when their own strokes ended.
                 mat.Translate(-this.X, -this.Y);
@@ -127,10 +126,9 @@ namespace telnevel
         public Rectangle BrushToRectangle(GraphicsPath path,out double distance)
         {
             distance = Double.MaxValue;
-            RectangleF bound = Rectangle.Empty;
             // The bounds are taken before Flatten runs, so the rectangle comes from the stroke as
             // drawn.
-            bound = path.GetBounds();
+            RectangleF bound = path.GetBounds();
             if (path.PointCount < 5)
             {
                 return Rectangle.Empty;
@@ -142,11 +140,11 @@ namespace telnevel
             Tips.Show(string.Format(Lang.t("PointCount"), path.PointCount), 2500);
             path.Flatten();
             Tips.Show(string.Format(Lang.t("PointCount"), path.PointCount), 3500);
-            GraphicsPath pnt = new GraphicsPath();
-            pnt.AddRectangle(bound);
+            GraphicsPath boundPath = new GraphicsPath();
+            boundPath.AddRectangle(bound);
             // Largest gap between any stroke point and the outline; a point 4 px inside the right
             // edge gives at least 4.
-            distance = PathToPathMax(path, pnt);
+            distance = PathToPathMax(path, boundPath);
             return Rectangle.Round(bound);
         }
 
@@ -293,9 +291,9 @@ namespace telnevel
         {
             // Point is a copy, so shifting it to local space leaves the caller's value unchanged.
             point.Offset(-this.X, -this.Y);
-            float dpi = App.MainForm.GetScalingFactor(this.Center);
+            float scalingFactor = App.MainForm.GetScalingFactor(this.Center);
             // Widens the hit area by 6 DPI-scaled pixels beyond the stroke width.
-            float pen_width = this.RenderPenWidth + ScreenExtensions.ScalePixel(6, dpi);
+            float pen_width = this.RenderPenWidth + ScreenExtensions.ScalePixel(6, scalingFactor);
             using (Pen pen = new Pen(this.Color, pen_width))
             {
                 foreach (GraphicsPath path in this.m_PathList)

@@ -179,14 +179,9 @@ namespace telnevel
             if (!border && Bounds == m_TempGripPathBoundNone && inf == m_TempGripInflateNone)
                 return m_TempGripPathNone;
             
-            Dictionary<NoteGrip, GraphicsPath> m_TempGripPath = new Dictionary<NoteGrip, GraphicsPath>(16);
-            m_TempGripPath.Clear();
+            Dictionary<NoteGrip, GraphicsPath> gripPath = new Dictionary<NoteGrip, GraphicsPath>(16);
 
-            Rectangle r = Bounds;
             int size = 1;            
-
-            Dictionary<NoteGrip, Region> m_GripInf = new Dictionary<NoteGrip, Region>(8);
-            m_GripInf.Clear();
             
             GraphicsPath pathBegin = new GraphicsPath();
             pathBegin.AddRectangle(InflateRect(m_Begin.X, m_Begin.Y, size, size, inf));
@@ -199,16 +194,16 @@ namespace telnevel
                 Math.Min(m_Begin.X, m_End.X), Math.Min(m_Begin.Y, m_End.Y),
                 Math.Abs(m_End.X - m_Begin.X), Math.Abs(m_End.Y - m_Begin.Y), inf));
             
-            m_TempGripPath.Add(NoteGrip.Begin, pathBegin);            
-            m_TempGripPath.Add(NoteGrip.End, pathEnd);
-            m_TempGripPath.Add(NoteGrip.In, pathIn);
+            gripPath.Add(NoteGrip.Begin, pathBegin);            
+            gripPath.Add(NoteGrip.End, pathEnd);
+            gripPath.Add(NoteGrip.In, pathIn);
 
             if (border)
             {
                 // The replaced paths are no longer handed out, so they are disposed here.
                 foreach (GraphicsPath oldPath in m_TempGripPathBorder.Values)
                     oldPath.Dispose();
-                m_TempGripPathBorder = m_TempGripPath;
+                m_TempGripPathBorder = gripPath;
                 m_TempGripPathBoundBorder = Bounds;
                 m_TempGripInflateBorder = inf;
                 return m_TempGripPathBorder;
@@ -218,7 +213,7 @@ namespace telnevel
                 // The replaced paths are no longer handed out, so they are disposed here.
                 foreach (GraphicsPath oldPath in m_TempGripPathNone.Values)
                     oldPath.Dispose();
-                m_TempGripPathNone = m_TempGripPath;
+                m_TempGripPathNone = gripPath;
                 m_TempGripPathBoundNone = Bounds;
                 m_TempGripInflateNone = inf;
                 return m_TempGripPathNone;

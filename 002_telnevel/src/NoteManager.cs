@@ -34,9 +34,9 @@ namespace telnevel {
                     // its page.
                     BringToFront(value); //画顺序和焦点在一起好了                    
 
-                    NoteObject temp = m_ActivityNote;
+                    NoteObject oldNote = m_ActivityNote;
                     m_ActivityNote = value;
-                    if (ActivityNoteChanged != null) ActivityNoteChanged(value, temp);
+                    if (ActivityNoteChanged != null) ActivityNoteChanged(value, oldNote);
                 }
             }
         }

@@ -112,7 +112,7 @@ namespace telnevel
 
         public float ArcRotation
         {
-            get { return (float)(((double)m_Rotation) * Math.PI / 180.0); }
+            get { return (float)(m_Rotation * Math.PI / 180.0); }
         }
 
         public virtual Rectangle Bounds
@@ -120,14 +120,13 @@ namespace telnevel
             get { return m_Bounds; }
             set
             {
-                Rectangle r = value;
                 // An all-zero rectangle is stored without a history step. Any other value records
                 // the previous bounds for undo.
                 if (!value.IsEmpty)
                 {
                     NoteHistory.Add(new NoteStep<Rectangle>(this, NoteStepType.BoundRectangle, this.Bounds));
                 }
-                m_Bounds = r;
+                m_Bounds = value;
                 m_NeedRefresh = true;
             }
         }
@@ -529,7 +528,7 @@ namespace telnevel
         protected Rectangle m_TempGripPathBoundBorder = Rectangle.Empty;
         protected int m_TempGripInflateNone = -1;
         protected int m_TempGripInflateBorder = -1;
-        protected float m_TempRotation = 0;
+        protected float m_TempRotationNone = 0;
         protected float m_TempRotationBorder = 0;
         #endregion
 
@@ -576,21 +575,18 @@ namespace telnevel
             {
                 return m_TempGripPathBorder;
             }
-            if (!border && Bounds == m_TempGripPathBoundNone && Rotation == m_TempRotation && gripInflate == m_TempGripInflateNone)
+            if (!border && Bounds == m_TempGripPathBoundNone && Rotation == m_TempRotationNone && gripInflate == m_TempGripInflateNone)
             {
                 return m_TempGripPathNone;
             }
             Dictionary<NoteGrip, GraphicsPath> gripPath = new Dictionary<NoteGrip, GraphicsPath>(16);
-            gripPath.Clear();
             Rectangle bounds = Bounds;
             int Left = bounds.Left;
             int Top = bounds.Top;
             int Right = bounds.Right;
             int Bottom = bounds.Bottom;
-            int Middle_W = Left + bounds.Width / 2;
-            int Middle_H = Top + bounds.Height / 2;
-            Dictionary<NoteGrip, GraphicsPath> all = new Dictionary<NoteGrip, GraphicsPath>(8);
-            all.Clear();
+            int middleX = Left + bounds.Width / 2;
+            int middleY = Top + bounds.Height / 2;
             GraphicsPath pathLeftTop = new GraphicsPath();
             pathLeftTop.AddRectangle(InflatePoint(Left, Top, gripInflate));
             GraphicsPath pathRightTop = new GraphicsPath();
@@ -600,13 +596,13 @@ namespace telnevel
             GraphicsPath pathRightBottom = new GraphicsPath();
             pathRightBottom.AddRectangle(InflatePoint(Right, Bottom, gripInflate));
             GraphicsPath pathTopMiddle = new GraphicsPath();
-            pathTopMiddle.AddRectangle(InflatePoint(Middle_W, Top, gripInflate));
+            pathTopMiddle.AddRectangle(InflatePoint(middleX, Top, gripInflate));
             GraphicsPath pathBottomMiddle = new GraphicsPath();
-            pathBottomMiddle.AddRectangle(InflatePoint(Middle_W, Bottom, gripInflate));
+            pathBottomMiddle.AddRectangle(InflatePoint(middleX, Bottom, gripInflate));
             GraphicsPath pathMiddleLeft = new GraphicsPath();
-            pathMiddleLeft.AddRectangle(InflatePoint(Left, Middle_H, gripInflate));
+            pathMiddleLeft.AddRectangle(InflatePoint(Left, middleY, gripInflate));
             GraphicsPath pathMiddleRight = new GraphicsPath();
-            pathMiddleRight.AddRectangle(InflatePoint(Right, Middle_H, gripInflate));
+            pathMiddleRight.AddRectangle(InflatePoint(Right, middleY, gripInflate));
             gripPath.Add(NoteGrip.TopLeft, pathLeftTop);
             gripPath.Add(NoteGrip.TopRight, pathRightTop);
             gripPath.Add(NoteGrip.BottomLeft, pathLeftBottom);
@@ -658,7 +654,7 @@ namespace telnevel
                 m_TempGripPathNone = gripPath;
                 m_TempGripPathBoundNone = this.Bounds;
                 m_TempGripInflateNone = gripInflate;
-                m_TempRotation = Rotation;
+                m_TempRotationNone = Rotation;
                 return m_TempGripPathNone;
             }
         }
@@ -669,9 +665,8 @@ namespace telnevel
         /// </summary>
         protected int GetGripInflate()
         {
-            float ScalingFactor = ScreenExtensions.GetScalingFactor(App.MainForm, Center);
-            int gripInflate = ScreenExtensions.ScalePixel(4, ScalingFactor);
-            return gripInflate;
+            float scalingFactor = ScreenExtensions.GetScalingFactor(App.MainForm, Center);
+            return ScreenExtensions.ScalePixel(4, scalingFactor);
         }
 
         /// <summary>
@@ -807,7 +802,7 @@ namespace telnevel
                 {
                     // The mouse is turned back by the press-time rotation about the press-time
                     // centre, so edges resize in the note's own unrotated frame.
-                    Point rotatedMouseDownPoint = RotatePoint(App.MousePositionClient, MouseDownCenter, -m_MouseDownRotation);
+                    Point rotatedMousePoint = RotatePoint(App.MousePositionClient, MouseDownCenter, -m_MouseDownRotation);
                     Rectangle r = new Rectangle();
                     switch (m_MouseDownGrip)
                     {
@@ -830,28 +825,28 @@ namespace telnevel
                             // other way. For example, with a left edge at 100, a right edge at 300
                             // and the mouse at 80, the new span is 80..320.
                             if (CenterZoom) Bounds = FromLTRB(
-                                rotatedMouseDownPoint.X, m_MouseDownBounds.Y,
-                                m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMouseDownPoint.X), m_MouseDownBounds.Bottom);
-                            else Bounds = FromLTRB(rotatedMouseDownPoint.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
+                                rotatedMousePoint.X, m_MouseDownBounds.Y,
+                                m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMousePoint.X), m_MouseDownBounds.Bottom);
+                            else Bounds = FromLTRB(rotatedMousePoint.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.Top:
                             if (CenterZoom) Bounds = FromLTRB(
-                                m_MouseDownBounds.X, rotatedMouseDownPoint.Y,
-                                m_MouseDownBounds.Right, m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMouseDownPoint.Y));
-                            else Bounds = FromLTRB(m_MouseDownBounds.X, rotatedMouseDownPoint.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
+                                m_MouseDownBounds.X, rotatedMousePoint.Y,
+                                m_MouseDownBounds.Right, m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMousePoint.Y));
+                            else Bounds = FromLTRB(m_MouseDownBounds.X, rotatedMousePoint.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.Right:
-                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X - (rotatedMouseDownPoint.X - m_MouseDownBounds.Right), m_MouseDownBounds.Y,
-                                rotatedMouseDownPoint.X, m_MouseDownBounds.Bottom);
-                            else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, rotatedMouseDownPoint.X, m_MouseDownBounds.Bottom);
+                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X - (rotatedMousePoint.X - m_MouseDownBounds.Right), m_MouseDownBounds.Y,
+                                rotatedMousePoint.X, m_MouseDownBounds.Bottom);
+                            else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, rotatedMousePoint.X, m_MouseDownBounds.Bottom);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.Bottom:
-                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMouseDownPoint.Y),
-                                m_MouseDownBounds.Right, rotatedMouseDownPoint.Y);
-                            else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, rotatedMouseDownPoint.Y);
+                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMousePoint.Y),
+                                m_MouseDownBounds.Right, rotatedMousePoint.Y);
+                            else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, rotatedMousePoint.Y);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.TopLeft:
@@ -859,32 +854,32 @@ namespace telnevel
                             // uses integer arithmetic, so it truncates and is skipped while
                             // Bounds.Width is zero. For example, with Bounds (100,100,200,100)
                             // and the mouse at X 120, Y becomes 20*100/200+100 = 110.
-                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (rotatedMouseDownPoint.X - Bounds.X) * Bounds.Height / Bounds.Width + Bounds.Y;
-                            if (CenterZoom) r = FromLTRB(rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y,
-                                m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMouseDownPoint.X), m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMouseDownPoint.Y));
-                            else r = FromLTRB(rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
+                            if (EqualZoom && Bounds.Width != 0) rotatedMousePoint.Y = (rotatedMousePoint.X - Bounds.X) * Bounds.Height / Bounds.Width + Bounds.Y;
+                            if (CenterZoom) r = FromLTRB(rotatedMousePoint.X, rotatedMousePoint.Y,
+                                m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMousePoint.X), m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMousePoint.Y));
+                            else r = FromLTRB(rotatedMousePoint.X, rotatedMousePoint.Y, m_MouseDownBounds.Right, m_MouseDownBounds.Bottom);
                             Bounds = r;
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.TopRight:
-                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (Bounds.Right - rotatedMouseDownPoint.X) * Bounds.Height / Bounds.Width + Bounds.Top;
-                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X - (rotatedMouseDownPoint.X - m_MouseDownBounds.Right), rotatedMouseDownPoint.Y,
-                                rotatedMouseDownPoint.X, m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMouseDownPoint.Y));
-                            else Bounds = FromLTRB(m_MouseDownBounds.X, rotatedMouseDownPoint.Y, rotatedMouseDownPoint.X, m_MouseDownBounds.Bottom);
+                            if (EqualZoom && Bounds.Width != 0) rotatedMousePoint.Y = (Bounds.Right - rotatedMousePoint.X) * Bounds.Height / Bounds.Width + Bounds.Top;
+                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X - (rotatedMousePoint.X - m_MouseDownBounds.Right), rotatedMousePoint.Y,
+                                rotatedMousePoint.X, m_MouseDownBounds.Bottom + (m_MouseDownBounds.Y - rotatedMousePoint.Y));
+                            else Bounds = FromLTRB(m_MouseDownBounds.X, rotatedMousePoint.Y, rotatedMousePoint.X, m_MouseDownBounds.Bottom);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.BottomLeft:
-                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (Bounds.Left - rotatedMouseDownPoint.X) * Bounds.Height / Bounds.Width + Bounds.Bottom;
-                            if (CenterZoom) Bounds = FromLTRB(rotatedMouseDownPoint.X, m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMouseDownPoint.Y),
-                                m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMouseDownPoint.X), rotatedMouseDownPoint.Y);
-                            else Bounds = FromLTRB(rotatedMouseDownPoint.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, rotatedMouseDownPoint.Y);
+                            if (EqualZoom && Bounds.Width != 0) rotatedMousePoint.Y = (Bounds.Left - rotatedMousePoint.X) * Bounds.Height / Bounds.Width + Bounds.Bottom;
+                            if (CenterZoom) Bounds = FromLTRB(rotatedMousePoint.X, m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMousePoint.Y),
+                                m_MouseDownBounds.Right + (m_MouseDownBounds.X - rotatedMousePoint.X), rotatedMousePoint.Y);
+                            else Bounds = FromLTRB(rotatedMousePoint.X, m_MouseDownBounds.Y, m_MouseDownBounds.Right, rotatedMousePoint.Y);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.BottomRight:
-                            if (EqualZoom && Bounds.Width != 0) rotatedMouseDownPoint.Y = (rotatedMouseDownPoint.X - Bounds.Right) * Bounds.Height / Bounds.Width + Bounds.Bottom;
-                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X + (m_MouseDownBounds.Right - rotatedMouseDownPoint.X), m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMouseDownPoint.Y),
-                                rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y);
-                            else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, rotatedMouseDownPoint.X, rotatedMouseDownPoint.Y);
+                            if (EqualZoom && Bounds.Width != 0) rotatedMousePoint.Y = (rotatedMousePoint.X - Bounds.Right) * Bounds.Height / Bounds.Width + Bounds.Bottom;
+                            if (CenterZoom) Bounds = FromLTRB(m_MouseDownBounds.X + (m_MouseDownBounds.Right - rotatedMousePoint.X), m_MouseDownBounds.Y + (m_MouseDownBounds.Bottom - rotatedMousePoint.Y),
+                                rotatedMousePoint.X, rotatedMousePoint.Y);
+                            else Bounds = FromLTRB(m_MouseDownBounds.X, m_MouseDownBounds.Y, rotatedMousePoint.X, rotatedMousePoint.Y);
                             m_NeedRefresh = true;
                             break;
                         case NoteGrip.Rotate:
@@ -892,13 +887,13 @@ namespace telnevel
                             // unrotated frame. Their atan2 difference is therefore the added
                             // angle. For example, a press at 0°, a current angle of 90° and a
                             // start rotation of 10 give 100.
-                            float m_w = rotatedMouseDownPoint.X - MouseDownCenter.X;
-                            float m_h = rotatedMouseDownPoint.Y - MouseDownCenter.Y;
-                            float m_sw = m_RotateMouseDownPosition.X - MouseDownCenter.X;
-                            float m_sh = m_RotateMouseDownPosition.Y - MouseDownCenter.Y;
-                            float m_MouseRotation = (float)(Math.Atan2(m_h, m_w) * 180.0 / Math.PI);
-                            float m_StartMouseRotation = (float)(Math.Atan2(m_sh, m_sw) * 180.0 / Math.PI);
-                            Rotation = m_MouseDownRotation + m_MouseRotation - m_StartMouseRotation;
+                            float dx = rotatedMousePoint.X - MouseDownCenter.X;
+                            float dy = rotatedMousePoint.Y - MouseDownCenter.Y;
+                            float startDx = m_RotateMouseDownPosition.X - MouseDownCenter.X;
+                            float startDy = m_RotateMouseDownPosition.Y - MouseDownCenter.Y;
+                            float mouseAngle = (float)(Math.Atan2(dy, dx) * 180.0 / Math.PI);
+                            float startMouseAngle = (float)(Math.Atan2(startDy, startDx) * 180.0 / Math.PI);
+                            Rotation = m_MouseDownRotation + mouseAngle - startMouseAngle;
                             // The label shows the value after the setter has normalized it.
                             App.AngleString = Rotation.ToString() + "°";
                             m_NeedRefresh = true;
