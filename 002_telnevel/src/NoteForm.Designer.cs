@@ -68,7 +68,7 @@ namespace telnevel
             this.s60ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
             this.shortcutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.updateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.showDonateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.donateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.supportCenterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
@@ -171,7 +171,7 @@ namespace telnevel
             this.renoteContextMenuStrip.RenderMode = System.Windows.Forms.ToolStripRenderMode.System;
             this.renoteContextMenuStrip.ShowImageMargin = false;
             this.renoteContextMenuStrip.Size = new System.Drawing.Size(128, 192);
-            this.renoteContextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.noteContextMenuStrip_Opening);
+            this.renoteContextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.renoteContextMenuStrip_Opening);
             // 
             // saveToolStripMenuItem
             // 
@@ -234,7 +234,7 @@ namespace telnevel
             this.longImageToolStripMenuItem,
             this.toolStripSeparator5,
             this.shortcutToolStripMenuItem,
-            this.updateToolStripMenuItem,
+            this.showDonateToolStripMenuItem,
             this.donateToolStripMenuItem,
             this.supportCenterToolStripMenuItem,
             this.toolStripSeparator3,
@@ -360,12 +360,12 @@ namespace telnevel
             this.shortcutToolStripMenuItem.Text = Lang.t("MenuShortcut");
             this.shortcutToolStripMenuItem.Click += new System.EventHandler(this.shortcutToolStripMenuItem_Click);
             // 
-            // updateToolStripMenuItem
+            // showDonateToolStripMenuItem
             // 
-            this.updateToolStripMenuItem.Name = "updateToolStripMenuItem";
-            this.updateToolStripMenuItem.Size = new System.Drawing.Size(172, 22);
-            this.updateToolStripMenuItem.Text = Lang.t("MenuShowDonate");
-            this.updateToolStripMenuItem.Click += new System.EventHandler(this.updateToolStripMenuItem_Click);
+            this.showDonateToolStripMenuItem.Name = "showDonateToolStripMenuItem";
+            this.showDonateToolStripMenuItem.Size = new System.Drawing.Size(172, 22);
+            this.showDonateToolStripMenuItem.Text = Lang.t("MenuShowDonate");
+            this.showDonateToolStripMenuItem.Click += new System.EventHandler(this.showDonateToolStripMenuItem_Click);
             // 
             // donateToolStripMenuItem
             // 
@@ -505,7 +505,7 @@ namespace telnevel
             this.noteContextMenuStrip.RenderMode = System.Windows.Forms.ToolStripRenderMode.System;
             this.noteContextMenuStrip.ShowImageMargin = false;
             this.noteContextMenuStrip.Size = new System.Drawing.Size(154, 126);
-            this.noteContextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.noteContextMenuStrip_Opening_1);
+            this.noteContextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.noteContextMenuStrip_Opening);
             // 
             // copynoteToolStripMenuItem
             // 
@@ -626,7 +626,7 @@ namespace telnevel
         private ToolStripMenuItem supportCenterToolStripMenuItem;
         private ToolStripSeparator toolStripSeparator2;
         private ToolStripSeparator toolStripSeparator3;
-        private ToolStripMenuItem updateToolStripMenuItem;
+        private ToolStripMenuItem showDonateToolStripMenuItem;
         private ToolStripMenuItem donateToolStripMenuItem;
         private ToolStripMenuItem aboutToolStripMenuItem;
         private ToolStripMenuItem s1ToolStripMenuItem;

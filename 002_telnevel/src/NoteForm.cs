@@ -40,7 +40,7 @@ namespace telnevel
         /// <summary>
         /// Right-aligned and vertically centred, for the rotation angle label.
         /// </summary>
-        private StringFormat m_cr_sf = new StringFormat();
+        private StringFormat m_AngleTextFormat = new StringFormat();
         /// <summary>
         /// Captured on every mouse down, for the copy-colour menu and the paste position.
         /// </summary>
@@ -50,7 +50,7 @@ namespace telnevel
         /// <summary>
         /// Note under the cursor at the last hover test.
         /// </summary>
-        private NoteObject m_LastGripInNote = NoteObject.Empty;
+        private NoteObject m_LastHoverNote = NoteObject.Empty;
         private bool m_SelectionInit;
         private Bitmap ZoomBitmap = new Bitmap(80, 80);
 
@@ -76,11 +76,11 @@ namespace telnevel
             ToolType.SelectedSizeChanged += ToolType_SelectedSizeChanged;
             ToolType.SelectedColorChanged += ToolType_SelectedColorChanged;
             NoteManager.ActivityNoteChanged += NoteManager_ActivityNoteChanged;
-            noteColorChoice.LostFocus += noteChoiceColor_LostFocus;
+            noteColorChoice.LostFocus += noteColorChoice_LostFocus;
             noteSizeChoice.LostFocus += noteSizeChoice_LostFocus;
             ToolType.GotFocus += ToolType_GotFocus;
-            m_cr_sf.Alignment = StringAlignment.Far;
-            m_cr_sf.LineAlignment = StringAlignment.Center;
+            m_AngleTextFormat.Alignment = StringAlignment.Far;
+            m_AngleTextFormat.LineAlignment = StringAlignment.Center;
         }
         private void noteSizeChoice_LostFocus(object sender, System.EventArgs e)
         {
@@ -90,7 +90,7 @@ namespace telnevel
         {
 
         }
-        private void noteChoiceColor_LostFocus(object sender, System.EventArgs e)
+        private void noteColorChoice_LostFocus(object sender, System.EventArgs e)
         {
             noteColorChoice.Visible = false;
         }
@@ -410,31 +410,29 @@ namespace telnevel
                         newMatrix.RotateAt(note.Rotation, note.Center);
                         g.Transform = newMatrix;
 
-                        int nPenWidthOffset = penWidth;
-
                         Rectangle rc = note.RectangleToScreen(new Rectangle(0, 0, note.Width, note.Height));
 
 
                         using (Pen penWhite = new Pen(Color.White, penWidth))
                         {
                             penWhite.DashStyle = DashStyle.Custom;
-                            penWhite.DashPattern = new[] { dashLength, (float)dashLength };
+                            penWhite.DashPattern = new float[] { dashLength, dashLength };
                             penWhite.DashOffset = 0;
                             // White and black dashes of equal length, with the black shifted by
                             // one dash, alternate to give a frame visible on any background. The
                             // frame sits one pen width outside the text: with pen 1, rc
                             // (10,10,100,20) is drawn as (9,9,101,21), covering x 9 to 110 around
                             // text at 10 to 109.
-                            g.DrawRectangle(penWhite, rc.X - nPenWidthOffset, rc.Y - nPenWidthOffset, rc.Width - penWidth + nPenWidthOffset * 2, rc.Height - penWidth + nPenWidthOffset * 2);
+                            g.DrawRectangle(penWhite, rc.X - penWidth, rc.Y - penWidth, rc.Width + penWidth, rc.Height + penWidth);
                         }
 
                         using (Pen penBlack = new Pen(Color.Black, penWidth))
                         {
                             penBlack.DashStyle = DashStyle.Custom;
-                            penBlack.DashPattern = new[] { dashLength, (float)dashLength };
-                            penBlack.DashOffset = (float)-dashLength;
+                            penBlack.DashPattern = new float[] { dashLength, dashLength };
+                            penBlack.DashOffset = -dashLength;
 
-                            g.DrawRectangle(penBlack, rc.X - nPenWidthOffset, rc.Y - nPenWidthOffset, rc.Width - penWidth + nPenWidthOffset * 2, rc.Height - penWidth + nPenWidthOffset * 2);
+                            g.DrawRectangle(penBlack, rc.X - penWidth, rc.Y - penWidth, rc.Width + penWidth, rc.Height + penWidth);
 
                         }
 
@@ -449,25 +447,25 @@ namespace telnevel
                     {
                         Rectangle rc = note.RectangleToScreen(new Rectangle(0, 0, note.Width, note.Height));
 
-                        using (Pen penWhite = new Pen(Color.FromArgb(128, Color.Black), penWidth))
+                        using (Pen penShadow = new Pen(Color.FromArgb(128, Color.Black), penWidth))
                         {
                             if (MouseButtons != MouseButtons.None)
                             {
-                                g.DrawRectangle(penWhite, rc.X - penWidth, rc.Y - penWidth, rc.Width + penWidth * 2, rc.Height + penWidth * 2);
+                                g.DrawRectangle(penShadow, rc.X - penWidth, rc.Y - penWidth, rc.Width + penWidth * 2, rc.Height + penWidth * 2);
                             }
                             else
                             {
                                 // right
-                                g.DrawLine(penWhite, rc.Right + penWidth, rc.Y + gripLength, rc.Right + penWidth, rc.Y + rc.Height / 2 - gripLength);
-                                g.DrawLine(penWhite, rc.Right + penWidth, rc.Y + rc.Height / 2 + gripLength, rc.Right + penWidth, rc.Bottom - gripLength);
+                                g.DrawLine(penShadow, rc.Right + penWidth, rc.Y + gripLength, rc.Right + penWidth, rc.Y + rc.Height / 2 - gripLength);
+                                g.DrawLine(penShadow, rc.Right + penWidth, rc.Y + rc.Height / 2 + gripLength, rc.Right + penWidth, rc.Bottom - gripLength);
                                 // top and bottom
-                                g.DrawLine(penWhite, rc.X + gripLength, rc.Y - penWidth, rc.X + rc.Width / 2 - gripLength, rc.Y - penWidth);
-                                g.DrawLine(penWhite, rc.X + rc.Width / 2 + gripLength, rc.Y - penWidth, rc.Right - gripLength, rc.Y - penWidth);
-                                g.DrawLine(penWhite, rc.X + gripLength, rc.Bottom + penWidth, rc.X + rc.Width / 2 - gripLength, rc.Bottom + penWidth);
-                                g.DrawLine(penWhite, rc.X + rc.Width / 2 + gripLength, rc.Bottom + penWidth, rc.Right - gripLength, rc.Bottom + penWidth);
+                                g.DrawLine(penShadow, rc.X + gripLength, rc.Y - penWidth, rc.X + rc.Width / 2 - gripLength, rc.Y - penWidth);
+                                g.DrawLine(penShadow, rc.X + rc.Width / 2 + gripLength, rc.Y - penWidth, rc.Right - gripLength, rc.Y - penWidth);
+                                g.DrawLine(penShadow, rc.X + gripLength, rc.Bottom + penWidth, rc.X + rc.Width / 2 - gripLength, rc.Bottom + penWidth);
+                                g.DrawLine(penShadow, rc.X + rc.Width / 2 + gripLength, rc.Bottom + penWidth, rc.Right - gripLength, rc.Bottom + penWidth);
                                 // left
-                                g.DrawLine(penWhite, rc.X - penWidth, rc.Y + gripLength, rc.X - penWidth, rc.Y + rc.Height / 2 - gripLength);
-                                g.DrawLine(penWhite, rc.X - penWidth, rc.Y + rc.Height / 2 + gripLength, rc.X - penWidth, rc.Bottom - gripLength);
+                                g.DrawLine(penShadow, rc.X - penWidth, rc.Y + gripLength, rc.X - penWidth, rc.Y + rc.Height / 2 - gripLength);
+                                g.DrawLine(penShadow, rc.X - penWidth, rc.Y + rc.Height / 2 + gripLength, rc.X - penWidth, rc.Bottom - gripLength);
                             }
                         }
                         // Cycles 0 to 15 each time the selection frame is drawn.
@@ -693,7 +691,7 @@ namespace telnevel
                 processor.outputHeaders.Add("Content-Type", "image/png");
                 // Content-Length is the byte count of the encoded PNG.
                 processor.outputHeaders.Add("Content-Length", (long)png_buffer.Length);
-                processor.WriteHeaders(200);
+                processor.WriteHeaders((int)HttpStatusCode.OK);
                 processor.outputStream.Write(png_buffer, 0, png_buffer.Length);
 
             }
@@ -706,7 +704,7 @@ namespace telnevel
                 using (FileStream fs = File.OpenRead(App.filename))
                 {
                     processor.outputHeaders.Add("Content-Length", fs.Length);
-                    processor.WriteHeaders(200);
+                    processor.WriteHeaders((int)HttpStatusCode.OK);
                     var buf = new byte[1024 * 8];
                     int sz;
                     while ((sz = fs.Read(buf, 0, buf.Length)) > 0)
@@ -728,7 +726,7 @@ namespace telnevel
                     // Content-Length is the UTF-8 byte count, which differs from the string length
                     // once the localized title holds non-ASCII text.
                     processor.outputHeaders.Add("Content-Length", (long)html.Length);
-                    processor.WriteHeaders(200);
+                    processor.WriteHeaders((int)HttpStatusCode.OK);
                     processor.outputStream.Write(html, 0, html.Length);
                 }
                 else
@@ -736,7 +734,7 @@ namespace telnevel
                     html = Encoding.UTF8.GetBytes("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />" + meta + "<title>" + Lang.t("Kaka") + "</title></head><body style=\"margin:0 0 0 0; background-color:#222; text-align: center;\"><div id='top_div'></div><img id=\"note_image\" src=\"" + App.get_png_url() + "\"></img></body></html>");
                     processor.outputHeaders.Add("Content-Type", "text/html");
                     processor.outputHeaders.Add("Content-Length", (long)html.Length);
-                    processor.WriteHeaders(200);
+                    processor.WriteHeaders((int)HttpStatusCode.OK);
                     processor.outputStream.Write(html, 0, html.Length);
                 }
             }
@@ -840,10 +838,8 @@ namespace telnevel
         }
         private static ImageCodecInfo GetEncoderInfo(String mimeType)
         {
-            int j;
-            ImageCodecInfo[] encoders;
-            encoders = ImageCodecInfo.GetImageEncoders();
-            for (j = 0; j < encoders.Length; ++j)
+            ImageCodecInfo[] encoders = ImageCodecInfo.GetImageEncoders();
+            for (int j = 0; j < encoders.Length; ++j)
             {
                 if (encoders[j].MimeType == mimeType)
                     return encoders[j];
@@ -981,7 +977,7 @@ namespace telnevel
             Save(NoteManager.Selection.IsEmpty ? null : GetLastImage());
         }
 
-        private void noteContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
+        private void renoteContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // The labels show the colour under the last mouse down: (255,128,0) gives "FF8000" and
             // "255,128,0".
@@ -1046,9 +1042,9 @@ namespace telnevel
         {
             // The seconds come from the menu text with the unit removed: "10" plus the unit gives
             // 10.
-            int s = Convert.ToInt32(((ToolStripMenuItem)sender).Text.Replace(Lang.t("MenuSecondsUnit"), ""));
+            int seconds = Convert.ToInt32(((ToolStripMenuItem)sender).Text.Replace(Lang.t("MenuSecondsUnit"), ""));
             this.Hide();
-            Thread.Sleep(new TimerForm(this, s).ShowDialog());
+            Thread.Sleep(new TimerForm(this, seconds).ShowDialog());
             // The screens are captured again after the countdown while this form is hidden, so the
             // form is not in the new capture.
             Init();
@@ -1136,24 +1132,24 @@ namespace telnevel
                         // is -10, so successive paints shift the dashes.
                         float dashOffset = -(DateTime.Now.Millisecond / 50f) * penWidth;
 
-                        using (var p1 = new Pen(Color.White, penWidth))
+                        using (var penWhite = new Pen(Color.White, penWidth))
                         {
-                            p1.DashStyle = DashStyle.Custom;
-                            p1.DashPattern = new[] { dashLength, (float)dashLength };
-                            p1.DashOffset = dashOffset;
+                            penWhite.DashStyle = DashStyle.Custom;
+                            penWhite.DashPattern = new float[] { dashLength, dashLength };
+                            penWhite.DashOffset = dashOffset;
                             // Width and height minus one keep the right and bottom edges inside
                             // the selection, because DrawRectangle covers one extra pixel.
-                            g.DrawRectangle(p1, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
+                            g.DrawRectangle(penWhite, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
                         }
 
-                        using (var p1 = new Pen(Color.Black, penWidth))
+                        using (var penBlack = new Pen(Color.Black, penWidth))
                         {
-                            p1.DashStyle = DashStyle.Custom;
-                            p1.DashPattern = new[] { dashLength, (float)dashLength };
+                            penBlack.DashStyle = DashStyle.Custom;
+                            penBlack.DashPattern = new float[] { dashLength, dashLength };
                             // The black dashes are shifted by one dash length to fill the gaps
                             // between the white ones.
-                            p1.DashOffset = dashOffset - dashLength;
-                            g.DrawRectangle(p1, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
+                            penBlack.DashOffset = dashOffset - dashLength;
+                            g.DrawRectangle(penBlack, NoteManager.Selection.X, NoteManager.Selection.Y, NoteManager.Selection.Width - 1, NoteManager.Selection.Height - 1);
                         }
                     }
                     // While the rotate grip is dragged, the angle text is drawn in App.AngleRect,
@@ -1163,7 +1159,7 @@ namespace telnevel
                         Rectangle rect = App.AngleRect;
                         App.m_LastAngleRegion.Union(rect);
                         g.FillRectangle(Brushes.Black, rect);
-                        g.DrawString(App.AngleString, this.Font, Brushes.White, rect, m_cr_sf);
+                        g.DrawString(App.AngleString, this.Font, Brushes.White, rect, m_AngleTextFormat);
                     }
                 }
             }
@@ -1379,32 +1375,32 @@ namespace telnevel
                         // is enlarged with nearest-neighbour. The Half offset mode keeps each
                         // source pixel a square block instead of shifting it half a cell.
                         g2.DrawImage(App.AllScreenBitmap, new Rectangle(Point.Empty, m_ColorBitmap.Size), new Rectangle(App.MousePositionClient.X - 5, App.MousePositionClient.Y - 5, 11, 11), GraphicsUnit.Pixel);
-                        Color center = Color.White;
+                        Color centerColor = Color.White;
                         try
                         {
                             // GetPixel throws when the cursor is outside the captured bitmap. The
                             // colour then stays white, which gives a black marker.
-                            center = App.AllScreenBitmap.GetPixel(App.MousePositionClient.X, App.MousePositionClient.Y);
+                            centerColor = App.AllScreenBitmap.GetPixel(App.MousePositionClient.X, App.MousePositionClient.Y);
                         }
                         catch
                         {
                         }
                         // 缩放后 1 UI 象素的矩阵大小
-                        float magnifierWidth = m_ColorBitmap.Width / 11f;
-                        float magnifierHeight = m_ColorBitmap.Height / 11f;
+                        float cellWidth = m_ColorBitmap.Width / 11f;
+                        float cellHeight = m_ColorBitmap.Height / 11f;
                         // The centre cell is the sixth of eleven. With a 72x72 panel each cell is
                         // about 6.55 px, so the marker starts at floor(32.7) = 32 and is
                         // ceil(6.55) = 7 px wide, never less than 1.
                         Rectangle selectPixel = new Rectangle(
-                            Convert.ToInt32(Math.Floor(5f * magnifierWidth)),
-                            Convert.ToInt32(Math.Floor(5f * magnifierHeight)),
-                            Math.Max(1, Convert.ToInt32(Math.Ceiling(magnifierWidth))),
-                            Math.Max(1, Convert.ToInt32(Math.Ceiling(magnifierHeight))));
+                            Convert.ToInt32(Math.Floor(5f * cellWidth)),
+                            Convert.ToInt32(Math.Floor(5f * cellHeight)),
+                            Math.Max(1, Convert.ToInt32(Math.Ceiling(cellWidth))),
+                            Math.Max(1, Convert.ToInt32(Math.Ceiling(cellHeight))));
                         int borderWidth = ScaleUiPixel(1, NoteManager.Selection.Center);
                         // The marker is black on light pixels and white on dark ones, using the
                         // 0.3/0.59/0.11 luminance weights. (200,200,200) scores 200, which is
                         // above 128, so the marker is black.
-                        using (Pen p1 = new Pen(center.R * 0.3 + center.G * 0.59 + center.B * 0.11 > 128d ? Color.Black : Color.White, borderWidth))
+                        using (Pen p1 = new Pen(centerColor.R * 0.3 + centerColor.G * 0.59 + centerColor.B * 0.11 > 128d ? Color.Black : Color.White, borderWidth))
                         {
                             g2.DrawRectangle(p1, selectPixel);
                         }
@@ -1490,11 +1486,11 @@ namespace telnevel
                     NoteGrip grip = NoteGrip.None;
                     // The first grip whose path contains the cursor wins. With no grip hit, a
                     // point inside the note means move.
-                    foreach (var g in NoteManager.ActivityNote.CalcGripPath())
+                    foreach (var gripPath in NoteManager.ActivityNote.CalcGripPath())
                     {
-                        if (g.Value.IsVisible(App.MousePositionClient))
+                        if (gripPath.Value.IsVisible(App.MousePositionClient))
                         {
-                            grip = g.Key;
+                            grip = gripPath.Key;
                             break;
                         }
                     }
@@ -1522,7 +1518,7 @@ namespace telnevel
                                 }
 
                             }
-                            m_LastGripInNote = note;
+                            m_LastHoverNote = note;
                         }
 
 
@@ -1540,13 +1536,13 @@ namespace telnevel
             // invalidated, not their interiors.
             if (NoteManager.ActivityNote == NoteManager.Selection && NoteManager.Selection.IsEmpty)
             {
-                Rectangle mouseRegionEnable = NoteWindow.GetFitRectangle(App.MousePositionClient);
-                if (mouseRegionEnable != m_LastMaybeRect)
+                Rectangle fitRect = NoteWindow.GetFitRectangle(App.MousePositionClient);
+                if (fitRect != m_LastMaybeRect)
                 {
                     Region region = new Region();
-                    RegionUnionRectBorder(region, mouseRegionEnable, 3);
+                    RegionUnionRectBorder(region, fitRect, 3);
                     RegionUnionRectBorder(region, m_LastMaybeRect, 3);
-                    m_LastMaybeRect = mouseRegionEnable;
+                    m_LastMaybeRect = fitRect;
                     Invalidate(region);
                     Update();
                 }
@@ -1601,10 +1597,10 @@ namespace telnevel
                     Cursor = App.CursorFocus;
                     break;
                 case DrawType.Brush:
-                    float uiScale = ScreenExtensions.GetAnnotationScalingFactor(App.MainForm, App.MousePositionClient);
+                    float annotationScale = ScreenExtensions.GetAnnotationScalingFactor(App.MainForm, App.MousePositionClient);
                     // The brush cursor diameter is pen width times the annotation scale, rounded
                     // to even and at least 1. Pen 3 at scale 1.5 gives 4.5, which rounds to 4.
-                    int brushSize = Math.Max(1, Convert.ToInt32(Math.Round((double)(ToolType.SelectedPenWidth * uiScale))));
+                    int brushSize = Math.Max(1, Convert.ToInt32(Math.Round(ToolType.SelectedPenWidth * annotationScale)));
                     Cursor = App.BrushCursor(brushSize);
                     break;
                 case DrawType.Rectangle:
@@ -1626,7 +1622,7 @@ namespace telnevel
                         // the app's own move cursor is used. Any other note gets the stock
                         // SizeAll.
                         case NoteGrip.In:
-                            if (NoteManager.Selection == NoteManager.ActivityNote && m_LastGripInNote == NoteManager.Selection)
+                            if (NoteManager.Selection == NoteManager.ActivityNote && m_LastHoverNote == NoteManager.Selection)
                             {
                                 if (ToolType.DrawType == DrawType.None)
                                 {
@@ -1952,10 +1948,10 @@ namespace telnevel
                         // the same.
                         content = "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fswiss Arial;}}\r\n\\viewkind4\\uc1\\pard\\qc\\f0\\fs32 " + EncodeRtfText(Lang.t("Kaka")) + "\\par\r\n}\r\n" + '\0';
                     }
-                    string base64 = Img2Bin(bmp);
+                    string rtfPicture = Img2Bin(bmp);
                     // Inserting before the anchor keeps the closing brace last, so pictures pile
                     // up in save order.
-                    content = content.Replace("\r\n}\r\n" + '\0', base64 + "\r\n}\r\n" + '\0');
+                    content = content.Replace("\r\n}\r\n" + '\0', rtfPicture + "\r\n}\r\n" + '\0');
                     // ASCII is enough here because EncodeRtfText and the hex picture produce only
                     // ASCII.
                     File.WriteAllBytes(AppSetting.AutoSaveFilename, Encoding.ASCII.GetBytes(content));
@@ -1998,8 +1994,8 @@ namespace telnevel
                         // The text after the last dot picks the format. Anything else, including a
                         // name with no dot, is saved as BMP whatever its extension: "shot.webp"
                         // holds BMP data.
-                        int begin = filename.LastIndexOf('.');
-                        string ext = filename.Substring(begin + 1, filename.Length - begin - 1);
+                        int dotIndex = filename.LastIndexOf('.');
+                        string ext = filename.Substring(dotIndex + 1, filename.Length - dotIndex - 1);
                         ext = ext.ToLower();
                         ImageFormat imageFormat = ImageFormat.Bmp;
                         string formatName = "bmp";
@@ -2452,7 +2448,7 @@ namespace telnevel
             }
         }
 
-        private void noteContextMenuStrip_Opening_1(object sender, CancelEventArgs e)
+        private void noteContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
             // Paste is enabled only once a note has been copied, and Font shows only for text
             // notes.
@@ -2525,7 +2521,7 @@ namespace telnevel
             System.Diagnostics.Process.Start("https://www.telnevel.example/cutter/comment/?lang=" + Lang.Language);
         }
 
-        private void updateToolStripMenuItem_Click(object sender, EventArgs e)
+        private void showDonateToolStripMenuItem_Click(object sender, EventArgs e)
         {
             TopMost = false;
             System.Diagnostics.Process.Start("https://www.telnevel.example/cutter/show_donate/?lang=" + Lang.Language);
