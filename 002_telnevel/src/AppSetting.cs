@@ -119,9 +119,9 @@ namespace telnevel
                 Shift = shift;
                 Win = win;
 
-                KeysConverter x = new KeysConverter();
+                KeysConverter keysConverter = new KeysConverter();
                 // KeysConverter throws if the name is not a recognised key.
-                Alphabel = (Keys)x.ConvertFromString(alphabel);
+                Alphabel = (Keys)keysConverter.ConvertFromString(alphabel);
             }
 
             public ShortcutKey( ShortcutKey other )
@@ -135,8 +135,8 @@ namespace telnevel
 
             public static System.Windows.Forms.Keys StrToKeys(string str)
             {
-                KeysConverter x = new KeysConverter();
-                return (Keys)x.ConvertFromString(str);
+                KeysConverter keysConverter = new KeysConverter();
+                return (Keys)keysConverter.ConvertFromString(str);
             }
 
             /// <summary>
@@ -148,30 +148,30 @@ namespace telnevel
             {
                 ShortcutKey to_return = new ShortcutKey();
 
-                String[] virtual_keys = str.Split('+');
+                String[] tokens = str.Split('+');
 
-                foreach (String virtual_key in virtual_keys)
+                foreach (String token in tokens)
                 {
-                    if (virtual_key == "Ctrl")
+                    if (token == "Ctrl")
                     {
                         to_return.Ctrl = true;
                     }
-                    else if (virtual_key == "Alt")
+                    else if (token == "Alt")
                     {
                         to_return.Alt = true;
                     }
-                    else if (virtual_key == "Shift")
+                    else if (token == "Shift")
                     {
                         to_return.Shift = true;
                     }
-                    else if (virtual_key == "Win")
+                    else if (token == "Win")
                     {
                         to_return.Win = true;
                     }
-                    else if (virtual_key.Length > 0) // Alphabel part
+                    else if (token.Length > 0) // Alphabel part
                     {
-                        KeysConverter x = new KeysConverter();
-                        to_return.Alphabel = (Keys)x.ConvertFromString(virtual_key);
+                        KeysConverter keysConverter = new KeysConverter();
+                        to_return.Alphabel = (Keys)keysConverter.ConvertFromString(token);
                     }
                 }
 
@@ -205,7 +205,7 @@ namespace telnevel
                 string str = IniFile.ReadStringValue("Data", "HotKeyName", "Ctrl+D");
                 return ShortcutKey.FromString(str); 
             }
-            set { string valuestr = value.ToString(); IniFile.WriteValue("Data", "HotKeyName", valuestr); }
+            set { IniFile.WriteValue("Data", "HotKeyName", value.ToString()); }
         }
     }
 }

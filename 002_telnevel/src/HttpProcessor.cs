@@ -34,7 +34,7 @@ namespace telnevel
         /// Initialize an HTTPProcessor
         /// </summary>
         /// <param name="s"> The TCP stream </param>
-        /// <param name="srv"> The HTTTServer </param>
+        /// <param name="srv"> The HttpServer </param>
         public HttpProcessor(TcpClient s, HttpServer srv)
         {
             this.socket = s;

@@ -62,7 +62,7 @@ namespace telnevel
         {
             // Values longer than 254 characters come back truncated.
             StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, path);
             return temp.ToString();
         }
 

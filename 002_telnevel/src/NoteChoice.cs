@@ -30,7 +30,6 @@ namespace telnevel
         public NoteChoice()
         {
             this.InitializeComponent();
-            Random random = new Random();
             base.SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
             ResizeRedraw = true;
             DoubleBuffered = true;

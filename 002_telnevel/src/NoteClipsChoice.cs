@@ -16,37 +16,37 @@ namespace telnevel
 
         protected override void PaintItem(Graphics g, NoteChoiceItem item, Rectangle bounds, int index, bool isMouseOn)
         {
-            var p3 = ScalePixel(g, 7);
-            var p4 = ScalePixel(g, 3);
-            var p5 = ScalePixel(g, 8);
-            var p6 = ScalePixel(g, 4);
-            var p1 = ScalePixel(g, 1);
+            var inset = ScalePixel(g, 7);
+            var top = ScalePixel(g, 3);
+            var rightInset = ScalePixel(g, 8);
+            var bottomInset = ScalePixel(g, 4);
+            var borderWidth = ScalePixel(g, 1);
 
             // Insets are 7/3 on the left and top and 8/4 on the right and bottom; the outline
             // drawn below reaches one pixel past Right and Bottom.
             var inner = Rectangle.FromLTRB(
-                bounds.X + p3, bounds.Y + p4, bounds.Right - p5, bounds.Bottom - p6);
-            var ty = 0;
+                bounds.X + inset, bounds.Y + top, bounds.Right - rightInset, bounds.Bottom - bottomInset);
+            var clipTop = 0;
             // Only the top row starts its dark fill one scaled pixel lower; the hover fill still
             // covers the full height.
-            if (bounds.Y == 0){ ty = p1; }
+            if (bounds.Y == 0){ clipTop = borderWidth; }
 
             if (isMouseOn)
             {
-                g.FillRectangle(Brushes.DeepSkyBlue, bounds.X + p1, bounds.Y, 
-                    System.Math.Max(0, bounds.Width - p1 * 2), bounds.Height);
+                g.FillRectangle(Brushes.DeepSkyBlue, bounds.X + borderWidth, bounds.Y, 
+                    System.Math.Max(0, bounds.Width - borderWidth * 2), bounds.Height);
             }
             else
             {
                 using (Brush bg = new SolidBrush(Color.FromArgb(23, 23, 23)))                
                 {
                     g.FillRectangle(bg, 
-                        bounds.X + p1, bounds.Y + ty, System.Math.Max(0, bounds.Width - p1 * 2), System.Math.Max(0, bounds.Height - ty));
+                        bounds.X + borderWidth, bounds.Y + clipTop, System.Math.Max(0, bounds.Width - borderWidth * 2), System.Math.Max(0, bounds.Height - clipTop));
                 }
             }
 
             using (Brush brush = new SolidBrush(item.Color))
-            using (Pen pen = new Pen(Color.White, p1))
+            using (Pen pen = new Pen(Color.White, borderWidth))
             {
                 g.FillRectangle(brush, inner);
                 g.DrawRectangle(pen, inner);

@@ -220,9 +220,9 @@ namespace telnevel
                 // not change which entry is nearest. Example: (250, 10, 10) to Red (255, 0, 0) is
                 // 25 + 100 + 100 = 225, and to Crimson (220, 20, 60) is 900 + 100 + 2500 = 3500,
                 // so Red is picked.
-                double val= Math.Pow((int)kv.Key.R-r,2)+
-                Math.Pow((int)kv.Key.G - g, 2) +
-                Math.Pow((int)kv.Key.B - b, 2);
+                double val= Math.Pow(kv.Key.R-r,2)+
+                Math.Pow(kv.Key.G - g, 2) +
+                Math.Pow(kv.Key.B - b, 2);
                 // Strict less-than keeps the earlier entry in enumeration order on ties.
                 // Color.Empty and Black tie at (0, 0, 0) but share names.
                 if (val<minValue)

@@ -419,9 +419,8 @@ namespace telnevel
 		/// 触发工具栏上"撤销"按钮的点击事件
 		/// </summary>
 		/// <param name="e">工具栏中的控件事件参数</param>
-		protected virtual void OnButtonRedoClick(EventArgs e)
+		protected virtual void OnButtonUndoClick(EventArgs e)
 		{
-			// Raises the undo event despite the method's name.
 			var handler = Events[EventButtonUndoClick] as EventHandler;
 			if (handler != null)
 			{
@@ -636,7 +635,7 @@ namespace telnevel
 					OnButtonDrawStyleClick(e);
 					break;
 				case "btnRedo":
-					OnButtonRedoClick(e);
+					OnButtonUndoClick(e);
 					break;
 				// Save and exit are raised only from here; their Click handlers are empty.
 				case "btnSave":

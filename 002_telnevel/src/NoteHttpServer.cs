@@ -43,13 +43,13 @@ namespace telnevel
             }
             else
             {
-                string resetMeta = "<meta name=\"viewport\" content=\"width=device-width"
+                string viewportMeta = "<meta name=\"viewport\" content=\"width=device-width"
                     + ",target-densitydpi=high-dpi,initial-scale=0.5, minimum-scale=0.5"
                     + ", maximum-scale=4.0, user-scalable=yes\"/>";
 
                 Byte[] bContent = Encoding.UTF8.GetBytes("<html><head>"
                     + "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />"
-                    + resetMeta
+                    + viewportMeta
                      + "<title>" + Lang.t("Kaka") + "</title></head><body "
                     + "style=\"margin:0 0 0 0; background-color:#222; text-align: center;\">"
                     + "<div id='top_div'></div>"

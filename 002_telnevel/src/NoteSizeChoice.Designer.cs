@@ -36,7 +36,7 @@ namespace telnevel
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Name = "NoteColorChoice";
             this.SelectedIndex = 5;
-            this.Load += new System.EventHandler(this.NoteColorChoice_Load);
+            this.Load += new System.EventHandler(this.NoteSizeChoice_Load);
             this.ResumeLayout(false);
 
         }

@@ -18,45 +18,44 @@ namespace telnevel
 
         protected override void PaintItem(Graphics g, NoteChoiceItem item, Rectangle bounds, int index, bool isMouseOn)
         {
-            var p3 = ScalePixel(g, 3);
-            var p4 = ScalePixel(g, 4);
-            var p1 = ScalePixel(g, 1);
+            var topInset = ScalePixel(g, 3);
+            var bottomInset = ScalePixel(g, 4);
+            var borderWidth = ScalePixel(g, 1);
 
             var center = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
             float scale = telnevel.ScreenExtensions.GetAnnotationScalingFactor(this, center);
             // The scaled width is never below 1: width 5 at scale 1.5 rounds 7.5 to 8.
-            int lw = Math.Max(1, Convert.ToInt32(Math.Round(item.PenWidth * scale)));
+            int lineWidth = Math.Max(1, Convert.ToInt32(Math.Round(item.PenWidth * scale)));
             // It is also capped at the row width minus two side pixels: 48 at scale 1.5 gives 72,
             // cut to 58 in a 60-pixel row.
-            lw = Math.Min(lw, Math.Max(1, bounds.Width - p1 * 2));
+            lineWidth = Math.Min(lineWidth, Math.Max(1, bounds.Width - borderWidth * 2));
 
             // Centred on the control's width, not the row's.
-            var pen_rect = new Rectangle(bounds.X + (this.Bounds.Width - lw) / 2, bounds.Y + p3,
-                    lw, Math.Max(0, bounds.Height - p3 - p4));
-            var ty = 0;
-            if (bounds.Y == 0) { ty = p1; }
+            var lineBackRect = new Rectangle(bounds.X + (this.Bounds.Width - lineWidth) / 2, bounds.Y + topInset,
+                    lineWidth, Math.Max(0, bounds.Height - topInset - bottomInset));
+            var clipTop = 0;
+            if (bounds.Y == 0) { clipTop = borderWidth; }
             
             if (isMouseOn)
             {
-                g.FillRectangle(Brushes.DeepSkyBlue, bounds.X + p1, bounds.Y,
-                    Math.Max(0, bounds.Width - p1 * 2), bounds.Height);
+                g.FillRectangle(Brushes.DeepSkyBlue, bounds.X + borderWidth, bounds.Y,
+                    Math.Max(0, bounds.Width - borderWidth * 2), bounds.Height);
             }
             else
             {
                 using (Brush bg = new SolidBrush(Color.FromArgb(23, 23, 23)))
                 {
-                    g.FillRectangle(bg, bounds.X + p1, bounds.Y + ty, 
-                        Math.Max(0, bounds.Width - p1 * 2), Math.Max(0, bounds.Height - ty));
+                    g.FillRectangle(bg, bounds.X + borderWidth, bounds.Y + clipTop, 
+                        Math.Max(0, bounds.Width - borderWidth * 2), Math.Max(0, bounds.Height - clipTop));
                 }
             }
 
 
-            using (Pen pen = new Pen(item.Color, lw))
-            using (Brush brush = new SolidBrush(item.BackColor))
+            using (Pen pen = new Pen(item.Color, lineWidth))
             {
-                g.FillRectangle(Brushes.White, pen_rect);
-                g.DrawLine(pen, bounds.X + bounds.Width / 2, bounds.Y + p3, 
-                    bounds.X + bounds.Width / 2, bounds.Bottom - p4);
+                g.FillRectangle(Brushes.White, lineBackRect);
+                g.DrawLine(pen, bounds.X + bounds.Width / 2, bounds.Y + topInset, 
+                    bounds.X + bounds.Width / 2, bounds.Bottom - bottomInset);
             }
         }
 
@@ -64,7 +63,7 @@ namespace telnevel
         /// Items are added on Load, not in the constructor, so SetSelectPenWidth finds nothing
         /// before the control first loads.
         /// </summary>
-        private void NoteColorChoice_Load(object sender, EventArgs e)
+        private void NoteSizeChoice_Load(object sender, EventArgs e)
         {
             // The selection is an index into this list, so the designer's SelectedIndex of 5 means
             // width 17; after 48 the widths run back down.

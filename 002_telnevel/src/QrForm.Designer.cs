@@ -45,7 +45,7 @@ namespace telnevel
             this.lbSign.Size = new System.Drawing.Size(112, 13);
             this.lbSign.TabIndex = 14;
             this.lbSign.Text = telnevel.Lang.t("Guangzhou");
-            this.lbSign.MouseClick += new System.Windows.Forms.MouseEventHandler(this.QRCodeForm_MouseClick);
+            this.lbSign.MouseClick += new System.Windows.Forms.MouseEventHandler(this.QrForm_MouseClick);
             // 
             // lbName
             // 
@@ -59,7 +59,7 @@ namespace telnevel
             this.lbName.Size = new System.Drawing.Size(112, 13);
             this.lbName.TabIndex = 17;
             this.lbName.Text = telnevel.Lang.t("Kaka");
-            this.lbName.MouseClick += new System.Windows.Forms.MouseEventHandler(this.QRCodeForm_MouseClick);
+            this.lbName.MouseClick += new System.Windows.Forms.MouseEventHandler(this.QrForm_MouseClick);
             // 
             // label7
             // 
@@ -105,8 +105,8 @@ namespace telnevel
             this.Text = Lang.t("AboutTitle");
             this.TopMost = true;
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.Load += new System.EventHandler(this.QRCodeForm_Load);
-            this.MouseClick += new System.Windows.Forms.MouseEventHandler(this.QRCodeForm_MouseClick);
+            this.Load += new System.EventHandler(this.QrForm_Load);
+            this.MouseClick += new System.Windows.Forms.MouseEventHandler(this.QrForm_MouseClick);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();

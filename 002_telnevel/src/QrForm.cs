@@ -22,7 +22,7 @@ namespace telnevel
             Focus();
         }
 
-        private void QRCodeForm_Load(object sender, EventArgs e)
+        private void QrForm_Load(object sender, EventArgs e)
         {
             Version ver = new Version(Application.ProductVersion);
             // The build date is the assembly file's last write time, so copying or touching the
@@ -36,7 +36,7 @@ namespace telnevel
         /// <summary>
         /// Also wired to both labels; Hide, not Close, keeps the form for reuse.
         /// </summary>
-        private void QRCodeForm_MouseClick(object sender, MouseEventArgs e)
+        private void QrForm_MouseClick(object sender, MouseEventArgs e)
         {
             Hide();
         }

@@ -22,8 +22,6 @@ namespace telnevel
 
             if (bounds.Width <= 0 || bounds.Height <= 0) { return; }
 
-            Rectangle drawBounds = bounds;
-
             Image backgroundTile = Properties.Resources.ToolBarBg;
             // Only the top 32 rows of the tile are used, or fewer if the image is shorter.
             Rectangle sourceBounds = new Rectangle(
@@ -39,17 +37,17 @@ namespace telnevel
             {
                 // The tile row is stretched to fill the strip height. For example, a 40-pixel
                 // strip with a 32-pixel source gives a vertical scale of 1.25.
-                backgroundBrush.ScaleTransform(1f, (float)drawBounds.Height / sourceBounds.Height);
-                e.Graphics.FillRectangle(backgroundBrush, drawBounds);
+                backgroundBrush.ScaleTransform(1f, (float)bounds.Height / sourceBounds.Height);
+                e.Graphics.FillRectangle(backgroundBrush, bounds);
 
                 // A pen is centred on its line, so the rectangle is pulled in by half the pen
                 // width, rounded up and at least 1. A width of 3 gives an inset of 2.
                 int borderInset = Math.Max(1, Convert.ToInt32(Math.Ceiling(borderPen.Width / 2f)));
                 Rectangle outside = Rectangle.FromLTRB(
-                    drawBounds.Left + borderInset,
-                    drawBounds.Top + borderInset,
-                    drawBounds.Right - borderInset,
-                    drawBounds.Bottom - borderInset);
+                    bounds.Left + borderInset,
+                    bounds.Top + borderInset,
+                    bounds.Right - borderInset,
+                    bounds.Bottom - borderInset);
 
                 e.Graphics.DrawRectangle(borderPen, outside);
             }

@@ -80,32 +80,32 @@ namespace telnevel
 		private void timer_Tick(object sender, System.EventArgs e)
 		{
             // border
-            using (Pen pw = new Pen(Color.FromArgb(32, Color.White), m_BorderWidth))
-            using (Pen pb = new Pen(Color.FromArgb(32, Color.Black), m_BorderWidth))
+            using (Pen whitePen = new Pen(Color.FromArgb(32, Color.White), m_BorderWidth))
+            using (Pen blackPen = new Pen(Color.FromArgb(32, Color.Black), m_BorderWidth))
             using (Graphics g = this.CreateGraphics())
             {
-                float ditStride = Math.Max(1, m_BorderWidth);
+                float dashStride = Math.Max(1, m_BorderWidth);
                 // White is 6 on and 4 off, black is 4 on and 6 off, shifted 4 strides. Each black
                 // dash fills a white gap, and both repeat every 10 strides.
-                pw.DashPattern = new float[] { 6f * ditStride, 4f * ditStride };
-                pw.DashOffset = dash_offset;
+                whitePen.DashPattern = new float[] { 6f * dashStride, 4f * dashStride };
+                whitePen.DashOffset = dash_offset;
                 // The pen is centred on the path, so insetting by half its width keeps the stroke
                 // inside the client area.
                 int half_width = m_BorderWidth / 2;
-                g.DrawRectangle(pw, half_width, half_width, Math.Max(0, Width - m_BorderWidth), Math.Max(0, Height - m_BorderWidth));
+                g.DrawRectangle(whitePen, half_width, half_width, Math.Max(0, Width - m_BorderWidth), Math.Max(0, Height - m_BorderWidth));
 
-                pb.DashPattern = new float[] { 4f * ditStride, 6f * ditStride };
-                pb.DashOffset = dash_offset + 4f * ditStride;
-                g.DrawRectangle(pb, half_width, half_width, Math.Max(0, Width - m_BorderWidth), Math.Max(0, Height - m_BorderWidth));
+                blackPen.DashPattern = new float[] { 4f * dashStride, 6f * dashStride };
+                blackPen.DashOffset = dash_offset + 4f * dashStride;
+                g.DrawRectangle(blackPen, half_width, half_width, Math.Max(0, Width - m_BorderWidth), Math.Max(0, Height - m_BorderWidth));
             }
 
             // update dash offset
-            float ditSum = 10 * Math.Max(1, m_BorderWidth);
+            float dashPeriod = 10 * Math.Max(1, m_BorderWidth);
             // Adding 9.5 to a 10-stride period equals stepping back 0.5, so the dashes creep
             // slowly. With border 1 the offset goes 0, 9.5, 9, 8.5.
             dash_offset += 9.5f * Math.Max(1, m_BorderWidth);
             // The step is below one period, so one subtraction keeps the value bounded.
-            dash_offset = dash_offset > ditSum ? dash_offset - ditSum : dash_offset;
+            dash_offset = dash_offset > dashPeriod ? dash_offset - dashPeriod : dash_offset;
 		}
 
     private void ShowForm_Load(object sender, EventArgs e)

@@ -114,7 +114,7 @@ namespace telnevel
 
         public static void Track(string eventName)
         {
-            Track(eventName, (IDictionary<string, string>)null);
+            Track(eventName, null);
         }
 
         public static void Track(string eventName, IDictionary<string, string> properties)
@@ -284,7 +284,7 @@ namespace telnevel
 
         private static void WorkerLoop()
         {
-            int waitMilliseconds = -1;
+            int waitMilliseconds = Timeout.Infinite;
             int retryDelayMilliseconds = InitialRetryDelayMilliseconds;
 
             while (true)
