@@ -177,7 +177,7 @@ namespace telnevel
 				this.Alphabel = (Keys)keysConverter.ConvertFromString(alphabel);
 			}
 
-			public ShortcutKey(telnevel.HandleForm.ShortcutKey other)
+			public ShortcutKey(ShortcutKey other)
 			{
 				this.Ctrl = other.Ctrl;
 				this.Alt = other.Alt;
@@ -197,9 +197,9 @@ namespace telnevel
 			/// the last other token sets the key, and with none the key stays D. "Ctrl+Shift+S"
 			/// gives Ctrl, Shift and Keys.S.
 			/// </summary>
-			public static telnevel.HandleForm.ShortcutKey FromString(string str)
+			public static ShortcutKey FromString(string str)
 			{
-				telnevel.HandleForm.ShortcutKey ret = new telnevel.HandleForm.ShortcutKey();
+				ShortcutKey ret = new ShortcutKey();
 				foreach (string x in str.Split(new char[] { '+' }))
 				{
 					if (x == "Ctrl")

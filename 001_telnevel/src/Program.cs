@@ -24,7 +24,7 @@ static class Program
 		}
 
 		// With HotKeyEnable false nothing is registered, not even Print Screen.
-		if (!telnevel.IniFile.ReadBoolValue("Switch", "HotKeyEnable", true))
+		if (!IniFile.ReadBoolValue("Switch", "HotKeyEnable", true))
 			return;
 
 		bool created;
@@ -44,7 +44,7 @@ static class Program
 		Application.SetCompatibleTextRenderingDefault(false);
 		using (var stop_event = new EventWaitHandle(false, EventResetMode.AutoReset, stop_event_name))
 		{
-			var form = new telnevel.HandleForm();
+			var form = new HandleForm();
 			// Runs on a pool thread, so Close is marshalled to the UI thread. The catch covers the
 			// form going away between the check and BeginInvoke. Fires once, with no timeout.
 			var stop_handler = ThreadPool.RegisterWaitForSingleObject(stop_event, (object state, bool timeout) =>

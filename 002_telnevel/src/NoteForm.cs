@@ -1400,9 +1400,9 @@ namespace telnevel
                         // The marker is black on light pixels and white on dark ones, using the
                         // 0.3/0.59/0.11 luminance weights. (200,200,200) scores 200, which is
                         // above 128, so the marker is black.
-                        using (Pen p1 = new Pen(centerColor.R * 0.3 + centerColor.G * 0.59 + centerColor.B * 0.11 > 128d ? Color.Black : Color.White, borderWidth))
+                        using (Pen markerPen = new Pen(centerColor.R * 0.3 + centerColor.G * 0.59 + centerColor.B * 0.11 > 128d ? Color.Black : Color.White, borderWidth))
                         {
-                            g2.DrawRectangle(p1, selectPixel);
+                            g2.DrawRectangle(markerPen, selectPixel);
                         }
                         g.DrawImageUnscaled(m_ColorBitmap, 0, 0);
                     }

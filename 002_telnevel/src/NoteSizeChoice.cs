@@ -23,7 +23,7 @@ namespace telnevel
             var borderWidth = ScalePixel(g, 1);
 
             var center = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
-            float scale = telnevel.ScreenExtensions.GetAnnotationScalingFactor(this, center);
+            float scale = ScreenExtensions.GetAnnotationScalingFactor(this, center);
             // The scaled width is never below 1: width 5 at scale 1.5 rounds 7.5 to 8.
             int lineWidth = Math.Max(1, Convert.ToInt32(Math.Round(item.PenWidth * scale)));
             // It is also capped at the row width minus two side pixels: 48 at scale 1.5 gives 72,
